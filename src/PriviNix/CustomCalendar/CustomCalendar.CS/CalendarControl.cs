@@ -1,0 +1,19 @@
+using System;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
+using Xamarin.Forms;
+
+namespace CustomCalendar
+{
+    public enum HighlightType
+    {
+        Dark,
+        Light,
+        Enabled,
+        Disabled
+    }
+
+    public delegate void DateRangeHandler(DateRange dates);
+    public delegate void CurrentMonthYearHandler(DateTime date);
+
+}

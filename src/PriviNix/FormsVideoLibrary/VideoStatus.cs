@@ -1,0 +1,9 @@
+namespace FormsVideoLibrary
+{
+    public enum VideoStatus
+    {
+        NotReady,
+        Playing,
+        Paused
+    }
+}

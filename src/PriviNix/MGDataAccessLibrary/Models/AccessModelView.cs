@@ -1,0 +1,9 @@
+namespace PriviNix.Models
+{
+    public enum AccessPetType
+    {
+        Nopetinunit,
+        Smallpet,
+        Largepet
+    }
+}

@@ -1,0 +1,10 @@
+namespace PriviNix.Models
+{
+    public enum PaymentStatuses
+    {
+        Received,
+        Sent,
+        Reveresed,
+        Refunded
+    }
+}

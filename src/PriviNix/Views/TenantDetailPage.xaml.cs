@@ -1,0 +1,19 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using PriviNix.Models;
+using PriviNix.ViewModels;
+
+namespace PriviNix
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TenantDetailPage : ContentPage
+    {
+		public TenantDetailPage ()
+        {
+            InitializeComponent();
+
+            NavigationPage.SetHasNavigationBar(this, false);
+		}
+    }
+}

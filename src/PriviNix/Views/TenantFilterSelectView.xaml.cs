@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+
+namespace PriviNix
+{
+	public partial class TenantFilterSelectView : ContentView
+	{
+		public TenantFilterSelectView()
+		{
+			this.InitializeComponent();
+		}
+
+		internal TenantFilterSelectView(BaseDetailPage bindingContext)
+		: this()
+		{
+			this.BindingContext = (object)bindingContext;
+		}
+	}
+}

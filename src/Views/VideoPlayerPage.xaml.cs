@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace PriviNix
+{
+	public partial class VideoPlayerPage : ContentPage
+	{
+		public VideoPlayerPage()
+		{
+			InitializeComponent();
+			//Set Navigation Bar Hidden
+			NavigationPage.SetHasNavigationBar(this, false);
+		}
+	}
+}

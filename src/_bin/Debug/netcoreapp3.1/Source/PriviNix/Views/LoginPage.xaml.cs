@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+
+namespace PriviNix
+{
+    public partial class LoginPage : ContentPage
+    {
+        public LoginPage()
+        {
+            InitializeComponent();
+            NavigationPage.SetHasNavigationBar(this, false);
+        }
+    }
+}

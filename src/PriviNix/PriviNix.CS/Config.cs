@@ -56,6 +56,12 @@ namespace PriviNix
         void Authenticate(string userId, Action onSuccess, Action onFailure);
     }
 
+    public interface IFileAccesHelper
+    {
+        string GetLocalFolderFilePath(string folderName, string fileName);
+        long GetFileSize(string filePath);
+    }
+
     public enum LocalAuthType
     {
         None,

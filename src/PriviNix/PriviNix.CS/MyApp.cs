@@ -3,7 +3,6 @@ using System.Security.Cryptography;
 using System.Windows.Input;
 using FreshMvvm;
 using PriviNix.Models;
-using MGDataAccess.DataModel;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,9 +1,6 @@
 using FreshMvvm;
 using PriviNix.Controls;
 using PriviNix.Models;
-using PriviNix.PageModels;
-using Plugin.FilePicker;
-using Plugin.FilePicker.Abstractions;
 using Xamarin.Forms;
 
 namespace PriviNix
@@ -12,12 +9,6 @@ namespace PriviNix
     {
 
         private bool softEnter = false;
-        public CreateTicketPage()
-        {
-            BindingContext = FreshPageModelResolver.ResolvePageModel<CreateTicketPageModel>();
-
-            InitializeComponent();
-        }
         protected override void OnAppearing()
         {
             base.OnAppearing();

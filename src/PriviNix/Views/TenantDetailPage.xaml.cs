@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using PriviNix.Models;
-using PriviNix.ViewModels;
 
 namespace PriviNix
 {

@@ -1,4 +1,3 @@
-using PriviNix.ViewModels;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

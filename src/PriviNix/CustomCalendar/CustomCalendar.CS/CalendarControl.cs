@@ -1,6 +1,5 @@
 using System;
 using SkiaSharp;
-using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 
 namespace CustomCalendar

@@ -1,4 +1,3 @@
-using PriviNix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -39,13 +38,5 @@ namespace PriviNix
             });
         }
 
-        IValueConverter FindConverter (string key)
-        {
-            if (Resources != null && Resources.TryGetValue (key, out var value))
-                return value as IValueConverter;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue (key, out var appValue))
-                return appValue as IValueConverter;
-            return null;
-        }
     }
 }

@@ -1,17 +1,12 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using PriviNix.ViewModels;
 
 namespace PriviNix.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditTicketDetailsView : ContentView
     {
-	    public EditTicketDetailsView ()
-		{
-			InitializeComponent ();
-		}
 
         public DataTemplate CategoryItemTemplate => CreateCheckItemTemplate("BindingContext.OnCategoryTapped", "CategoryName");
 

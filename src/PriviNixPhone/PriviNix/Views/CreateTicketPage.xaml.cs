@@ -2,13 +2,10 @@ using FreshMvvm;
 using MGDataAccessLibrary.Models;
 using MGDataAccessLibrary.Services;
 using Newtonsoft.Json;
-using Plugin.FilePicker;
-using Plugin.FilePicker.Abstractions;
 using System.Net.Http.Headers;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.Xaml;
-using static Plugin.Media.CrossMedia;
 
 namespace PriviNix
 {

@@ -1,7 +1,5 @@
 using PriviNix.Controls;
-using PriviNix.GlobalHelpers;
 using PriviNix.Interfaces;
-using PriviNix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

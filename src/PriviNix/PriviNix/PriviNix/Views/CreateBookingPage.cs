@@ -36,11 +36,5 @@ namespace PriviNix
 			});
 		}
 
-		object FindResource(string key)
-		{
-			if (Resources.TryGetValue(key, out var value))
-				return value;
-			return Application.Current.Resources[key];
-		}
 	}
 }

@@ -6,7 +6,7 @@ namespace PriviNix.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditTicketDetailsView : ContentView
     {
-        private DataTemplate CreateUserCellTemplate()
+        internal DataTemplate CreateUserCellTemplate()
         {
             return new DataTemplate(() =>
             {

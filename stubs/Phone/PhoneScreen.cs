@@ -88,8 +88,8 @@ namespace PriviNix.Phone
             var text = new StringBuilder($"== {TopPage.Title ?? TopPage.GetType().Name} ==\n");
             foreach (var element in Visible(TopPage))
             {
-                if (element is Button button && !string.IsNullOrEmpty(button.Text))
-                    text.AppendLine($"[{button.Text}]");
+                if (element is Button button && ButtonText(button) != null)
+                    text.AppendLine($"[{ButtonText(button)}]");
                 else if (element is Entry entry)
                     text.AppendLine($"<{entry.Placeholder ?? entry.AutomationId}: {(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}>");
                 else if (element is Editor editor)
@@ -176,7 +176,9 @@ namespace PriviNix.Phone
 
         static bool Shows(Element e, string text) => Shown(e)?.Trim() == text;
 
-        static string Shown(Element e) => e is Button b ? b.Text : e is Label l ? l.Text : e is Entry en ? en.Placeholder : null;
+        static string ButtonText(Button b) => string.IsNullOrEmpty(b.Text) ? (b.ImageSource as FileImageSource)?.File : b.Text;
+
+        static string Shown(Element e) => e is Button b ? ButtonText(b) : e is Label l ? l.Text : e is Entry en ? en.Placeholder : null;
 
         static IEnumerable<Element> Visible(Element element)
         {

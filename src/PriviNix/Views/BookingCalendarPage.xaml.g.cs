@@ -2,98 +2,84 @@ using PriviNix.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
-namespace PriviNix
+namespace PriviNix;
+
+static class BookingLayout
 {
-    public partial class BookingCalendarPage : ContentPage
+    public static double Small => Device.GetNamedSize(NamedSize.Small, typeof(Label));
+
+    public static void Build(ContentPage page, string title, string heading, params View[] views)
     {
-        private global::PriviNix.BookingCalendarPage ThisPage;
+        var nameScope = new NameScope();
+        NameScope.SetNameScope(page, nameScope);
+        nameScope.RegisterName("ThisPage", page);
+        page.Title = title;
+        page.BackgroundColor = ResourceColor.Get("Off-White");
+        var stack = new StackLayout { Padding = new Thickness(17, 12, 17, 17), Spacing = 8, Children = { new Label { Text = heading, Style = (Style)Application.Current.Resources["PageTitle"] } } };
+        foreach (var view in views)
+            stack.Children.Add(view);
+        page.Content = new ScrollView { Content = stack };
+        NavigationPage.SetHasNavigationBar(page, false);
+    }
 
-        public BookingCalendarPage()
-        {
-            InitializeComponent();
-            NavigationPage.SetHasNavigationBar(this, false);
-        }
+    public static T Bind<T>(this T view, BindableProperty property, string path, BindingMode mode = BindingMode.Default) where T : BindableObject
+    {
+        view.SetBinding(property, new Binding(path, mode));
+        return view;
+    }
 
-        private void InitializeComponent()
-        {
-            INameScope nameScope = NameScope.GetNameScope(this) ?? new NameScope();
-            NameScope.SetNameScope(this, nameScope);
-            nameScope.RegisterName("ThisPage", this);
-            ThisPage = this;
-            Title = "Calendar";
-            BackgroundColor = (Color)Application.Current.Resources["Off-White"];
+    public static Label Caption(string text) => new Label { Text = text, Margin = new Thickness(0, 8, 0, 0), FontSize = Small, FontAttributes = FontAttributes.Bold, TextColor = ResourceColor.Get("Grey-Mid-1") };
 
-            var stack = new StackLayout { Padding = new Thickness(17, 12, 17, 17), Spacing = 8 };
-            stack.Children.Add(new Label { Text = "Amenity bookings", Style = (Style)Application.Current.Resources["PageTitle"] });
+    public static View List(string itemsPath, DataTemplate template) =>
+        new NestedListView { HasUnevenRows = true, SelectionMode = ListViewSelectionMode.None, SeparatorVisibility = SeparatorVisibility.None, ItemTemplate = template }.Bind(ListView.ItemsSourceProperty, itemsPath);
 
-            stack.Children.Add(CreateCaption("Building"));
-            stack.Children.Add(CreateList("Buildings", CreateBuildingItemTemplate()));
+    public static View Calendar() => new CalendarView { AllowMultipleSelection = false }.Bind(CalendarView.SelectedDatesProperty, "SelectedDates", BindingMode.TwoWay);
 
-            stack.Children.Add(CreateCaption("Amenity"));
-            stack.Children.Add(CreateList("Amenities", CreateAmenityItemTemplate()));
+    public static View Button(string text, string command, bool primary) => new Button
+    {
+        Text = text, TextColor = primary ? Color.White : ResourceColor.Get("Primary"), BackgroundColor = primary ? ResourceColor.Get("Primary") : Color.Transparent, Margin = new Thickness(0, primary ? 12 : 0, 0, 0)
+    }.Bind(Xamarin.Forms.Button.CommandProperty, command);
 
-            stack.Children.Add(CreateCaption("Day"));
-            var calendar = new CalendarView { AllowMultipleSelection = false };
-            calendar.SetBinding(CalendarView.SelectedDatesProperty, new Binding("SelectedDates", BindingMode.TwoWay));
-            stack.Children.Add(calendar);
+    public static TapGestureRecognizer Tap(string command, Element source)
+    {
+        var tap = new TapGestureRecognizer().Bind(TapGestureRecognizer.CommandParameterProperty, ".");
+        tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(command, source: source));
+        return tap;
+    }
+}
 
-            var bookingsCaption = CreateCaption(null);
-            bookingsCaption.SetBinding(Label.TextProperty, "BookingsCaption");
-            stack.Children.Add(bookingsCaption);
-            var noBookings = new Label { Text = "No bookings on this day.", FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), TextColor = (Color)Application.Current.Resources["Grey-Light-1"] };
-            noBookings.SetBinding(VisualElement.IsVisibleProperty, "NoBookingsVisible");
-            stack.Children.Add(noBookings);
-            stack.Children.Add(CreateList("BookingList", CreateBookingItemTemplate()));
+public partial class BookingCalendarPage : ContentPage
+{
+    private global::PriviNix.BookingCalendarPage ThisPage;
 
-            var newBooking = new Button { Text = "New booking", TextColor = Color.White, BackgroundColor = (Color)Application.Current.Resources["Primary"], Margin = new Thickness(0, 12, 0, 0) };
-            newBooking.SetBinding(Button.CommandProperty, "OnNewBookingTapped");
-            stack.Children.Add(newBooking);
+    public BookingCalendarPage() => InitializeComponent();
 
-            Content = new ScrollView { Content = stack };
-        }
-
-        private DataTemplate CreateBookingItemTemplate()
-        {
-            return new DataTemplate(() =>
+    private void InitializeComponent()
+    {
+        ThisPage = this;
+        BookingLayout.Build(this, "Calendar", "Amenity bookings",
+            BookingLayout.Caption("Building"), BookingLayout.List("Buildings", CreateBuildingItemTemplate()),
+            BookingLayout.Caption("Amenity"), BookingLayout.List("Amenities", CreateAmenityItemTemplate()),
+            BookingLayout.Caption("Day"), BookingLayout.Calendar(),
+            BookingLayout.Caption(null).Bind(Label.TextProperty, "BookingsCaption"),
+            new Label { Text = "No bookings on this day.", FontSize = BookingLayout.Small, TextColor = ResourceColor.Get("Grey-Light-1") }.Bind(IsVisibleProperty, "NoBookingsVisible"),
+            BookingLayout.List("BookingList", new DataTemplate(() =>
             {
-                var row = new StackLayout { Padding = new Thickness(0, 6, 0, 6), Spacing = 2 };
-                var tap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-                tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OnBookingSelected", source: ThisPage));
-                tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
-                row.GestureRecognizers.Add(tap);
-
-                var tenant = new Label { FontAttributes = FontAttributes.Bold, TextColor = (Color)Application.Current.Resources["Grey-Dark-1"] };
-                tenant.SetBinding(Label.TextProperty, "TenantName");
-                row.Children.Add(tenant);
-
                 var line = new StackLayout { Orientation = StackOrientation.Horizontal, Spacing = 4 };
                 foreach (var path in new[] { "TimeFrom", null, "TimeTo", "Status" })
                 {
-                    var label = new Label { Text = path == null ? "-" : null, FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), TextColor = (Color)Application.Current.Resources["Grey-Mid-1"] };
+                    var label = new Label { Text = path == null ? "-" : null, FontSize = BookingLayout.Small, TextColor = ResourceColor.Get("Grey-Mid-1") };
+                    if (path != null)
+                        label.SetBinding(Label.TextProperty, new Binding(path, converter: path == "Status" ? null : FindConverter("TimeSpanToTimeConverter")));
                     if (path == "Status")
-                    {
                         label.HorizontalOptions = LayoutOptions.EndAndExpand;
-                        label.SetBinding(Label.TextProperty, path);
-                    }
-                    else if (path != null)
-                        label.SetBinding(Label.TextProperty, new Binding(path, converter: FindConverter("TimeSpanToTimeConverter")));
                     line.Children.Add(label);
                 }
-                row.Children.Add(line);
+                var tenant = new Label { FontAttributes = FontAttributes.Bold, TextColor = ResourceColor.Get("Grey-Dark-1") }.Bind(Label.TextProperty, "TenantName");
+                var row = new StackLayout { Padding = new Thickness(0, 6), Spacing = 2, Children = { tenant, line } };
+                row.GestureRecognizers.Add(BookingLayout.Tap("BindingContext.OnBookingSelected", ThisPage));
                 return new ViewCell { View = row };
-            });
-        }
-
-        private static Label CreateCaption(string text)
-        {
-            return new Label { Text = text, Margin = new Thickness(0, 8, 0, 0), FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), FontAttributes = FontAttributes.Bold, TextColor = (Color)Application.Current.Resources["Grey-Mid-1"] };
-        }
-
-        private static NestedListView CreateList(string itemsPath, DataTemplate template)
-        {
-            var list = new NestedListView { HasUnevenRows = true, SelectionMode = ListViewSelectionMode.None, SeparatorVisibility = SeparatorVisibility.None, ItemTemplate = template };
-            list.SetBinding(ListView.ItemsSourceProperty, itemsPath);
-            return list;
-        }
+            })),
+            BookingLayout.Button("New booking", "OnNewBookingTapped", true));
     }
 }

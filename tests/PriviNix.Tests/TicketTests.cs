@@ -1,0 +1,89 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using MGDataAccessLibrary.Services;
+using PriviNix.Server;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+
+namespace PriviNix.Tests
+{
+    public class TicketTests
+    {
+        static TicketsPageModel Tickets(TestPhone phone) => (TicketsPageModel)phone.Phone.TopPage.BindingContext;
+
+        [Fact]
+        public async Task TicketsFilterAndDetailsEditing()
+        {
+            using var phone = new TestPhone();
+            phone.LogIn().Open("Maintenance");
+            Assert.Equal(6, Tickets(phone).Tickets.Count);
+            phone.Phone.Tap("Filter");
+            Assert.Contains("ANALYTICS: view Tickets filter", phone.Log);
+            phone.Phone.Tap("General Maintenance");
+            phone.Phone.Tap("Maria Lopez");
+            phone.Phone.Tap("Apply filter");
+            Assert.Equal(new[] { 1003, 1006 }, Tickets(phone).Tickets.Select(t => t.TicketNumber));
+
+            phone.Phone.Tap("#1003");
+            Assert.False(App.MasterDetailNav.IsGestureEnabled);
+            phone.Phone.Tap(phone.Screen.Contains("High") ? "High" : "Medium");
+            phone.Phone.Tap("Low");
+            phone.Phone.Tap("General Maintenance");
+            phone.Phone.Tap("Plumbing");
+            var saved = (await DataAccessService.GetTickets()).Data.Single(t => t.TicketNumber == 1003);
+            Assert.Equal(TicketPriorities.Low, saved.Priority);
+            Assert.Equal(1, saved.CategoryID);
+            phone.Phone.Back();
+            Assert.True(App.MasterDetailNav.IsGestureEnabled);
+        }
+
+        [Fact]
+        public async Task NewTicketWithAttachmentsIsCreated()
+        {
+            using var phone = new TestPhone();
+            phone.LogIn().Open("Maintenance");
+            phone.Phone.Tap("New ticket");
+            phone.Phone.Tap("Create");
+            Assert.Contains("ALERT New ticket: Choose a building and enter a description.", phone.Log);
+            Assert.DoesNotContain("POST /api/tickets", ServerHost.Requests);
+
+            foreach (var choice in new[] { "120 Harbor St", "1A", "John Carter", "Plumbing", "Urgent", "Maria Lopez" })
+                phone.Phone.Tap(choice);
+            phone.Phone.Type("Description", "Window will not close");
+            phone.Phone.Tap("Add photo");
+            phone.Phone.Tap("Add video");
+            phone.Phone.Tap("Attach");
+            var model = (CreateTicketPageModel)phone.Phone.TopPage.BindingContext;
+            Assert.Equal(2, model.Attachments.Count);
+            phone.Phone.Tap("x");
+            phone.Phone.Tap("Create");
+
+            Assert.StartsWith("== Maintenance ==", phone.Screen);
+            Assert.Contains("Window will not close", phone.Screen);
+            var created = (await DataAccessService.GetTickets()).Data.Single(t => t.Description == "Window will not close");
+            Assert.Equal((1, 101, 1, 1), (created.BuildingId, created.UnitId, created.TenantID, created.CategoryID));
+            Assert.Equal(new[] { 1 }, created.TagIds);
+            Assert.Equal(new[] { 1 }, created.AssignedUserIds);
+            Assert.Single(created.Attachments, name => name.EndsWith(".mp4"));
+        }
+
+        [Fact]
+        public void CapturedFilesAreAttachedWhenThePageAppearsAgain()
+        {
+            using var phone = new TestPhone();
+            phone.LogIn().Open("Maintenance");
+            phone.Phone.Tap("New ticket");
+            var path = DependencyService.Get<IFileAccesHelper>().GetLocalFolderFilePath(Settings.GetDataFolder(), "signature.png");
+            File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
+            Preferences.Set("CapturedSignature", "signature.png");
+            Preferences.Set("CapturedAudio", "missing.m4a");
+            phone.Phone.Tap("Add video");
+            phone.Phone.Tap("Retake");
+            phone.Phone.Back();
+            var model = (CreateTicketPageModel)phone.Phone.TopPage.BindingContext;
+            Assert.Equal(new[] { "signature.png" }, model.Attachments.Select(a => a.Name));
+        }
+    }
+}

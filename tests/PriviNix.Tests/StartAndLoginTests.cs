@@ -23,7 +23,12 @@ namespace PriviNix.Tests
         {
             using var phone = new TestPhone();
             Assert.Contains("Forgot your password?", phone.Screen);
-            phone.LogIn();
+            var login = (LoginPageModel)phone.Phone.TopPage.BindingContext;
+            phone.Phone.Type("Enter your email", "manager@privinix.example");
+            Assert.Equal(Xamarin.Forms.Application.Current.Resources["Grey-Light-1"], login.LoginButtonBgColor);
+            phone.Phone.Type("Password", "Manager123");
+            Assert.Equal(Xamarin.Forms.Application.Current.Resources["Primary"], login.LoginButtonBgColor);
+            phone.Phone.Tap("Log in");
             Assert.StartsWith("== Home ==", phone.Screen);
             Assert.Equal("Harborview Property Management", Settings.PMCName);
         }

@@ -32,9 +32,12 @@ namespace PriviNix.Tests
             phone.Phone.Tap("Low");
             phone.Phone.Tap("General Maintenance");
             phone.Phone.Tap("Plumbing");
+            phone.Phone.Tap(((TicketDetailsPageModel)phone.Phone.TopPage.BindingContext).DueDate);
+            phone.Phone.Tap("20");
             var saved = (await DataAccessService.GetTickets()).Data.Single(t => t.TicketNumber == 1003);
             Assert.Equal(TicketPriorities.Low, saved.Priority);
             Assert.Equal(1, saved.CategoryID);
+            Assert.Equal(new System.DateTime(System.DateTime.Today.Year, System.DateTime.Today.Month, 20), saved.DueDate);
             phone.Phone.Back();
             Assert.True(App.MasterDetailNav.IsGestureEnabled);
         }

@@ -4,6 +4,11 @@ using Xamarin.Forms;
 
 namespace PriviNix
 {
+    static class Formats
+    {
+        public static readonly CultureInfo En = CultureInfo.GetCultureInfo("en-US");
+    }
+
     static class ResourceColor
     {
         public static Color Get(string key) => (Color)Application.Current.Resources[key];
@@ -20,7 +25,9 @@ namespace PriviNix
     public class BoolToCheckBoxIconSource : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-            => value is true ? "checkbox_checked.png" : "checkbox_unchecked.png";
+            => Icon(value is true);
+
+        public static string Icon(bool isChecked) => isChecked ? "checkbox_checked.png" : "checkbox_unchecked.png";
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
     }
@@ -28,7 +35,9 @@ namespace PriviNix
     public class RowViewIsExpandedToRowIcon : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-            => value is true ? "chevron_down.png" : "chevron_right.png";
+            => Icon(value is true);
+
+        public static string Icon(bool expanded) => expanded ? "chevron_down.png" : "chevron_right.png";
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
     }
@@ -36,7 +45,7 @@ namespace PriviNix
     public class DoubleToCurrencyString : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-            => System.Convert.ToDouble(value ?? 0d).ToString("C", CultureInfo.GetCultureInfo("en-US"));
+            => System.Convert.ToDouble(value ?? 0d).ToString("C", Formats.En);
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
     }
@@ -59,7 +68,7 @@ namespace PriviNix
     public class TimeSpanToTimeConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-            => value is TimeSpan time ? DateTime.Today.Add(time).ToString("h:mm tt", CultureInfo.GetCultureInfo("en-US")) : "";
+            => value is TimeSpan time ? DateTime.Today.Add(time).ToString("h:mm tt", Formats.En) : "";
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
     }

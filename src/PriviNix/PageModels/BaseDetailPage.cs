@@ -90,10 +90,8 @@ namespace PriviNix
 
         protected async Task LoadFilterData()
         {
-            var buildings = await DataAccessService.GetBuildings();
-            var tenants = await DataAccessService.GetTenants();
-            Buildings = new ObservableCollection<BuildingModel>(buildings.Data ?? new List<BuildingModel>());
-            Tenants = new ObservableCollection<TenantModel>(tenants.Data ?? new List<TenantModel>());
+            Buildings = new ObservableCollection<BuildingModel>(await DataAccessService.GetBuildings().Load());
+            Tenants = new ObservableCollection<TenantModel>(await DataAccessService.GetTenants().Load());
             RefreshUnits();
         }
 
@@ -126,13 +124,13 @@ namespace PriviNix
             => string.IsNullOrWhiteSpace(FilterKeywords) || FilterKeywords.Split(' ', StringSplitOptions.RemoveEmptyEntries)
                 .All(word => fields.Any(f => f != null && f.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0));
 
-        protected static string Names(IEnumerable<string> names)
+        internal static string Names(IEnumerable<string> names, string none = AllWord)
         {
             var list = names.ToList();
-            return list.Count == 0 ? AllWord : string.Join(", ", list);
+            return list.Count == 0 ? none : string.Join(", ", list);
         }
 
-        protected static string Money(double value) => value.ToString("C", CultureInfo.GetCultureInfo("en-US"));
+        protected static string Money(double value) => (string)new DoubleToCurrencyString().Convert(value, null, null, null);
 
         static double? ParseAmount(string text) => double.TryParse(text.TrimStart('$'), NumberStyles.Any, CultureInfo.InvariantCulture, out var value) ? value : (double?)null;
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -21,7 +20,6 @@ namespace PriviNix
 
     public abstract class BookingBasePageModel : FreshBasePageModel
     {
-        public static readonly CultureInfo En = CultureInfo.GetCultureInfo("en-US");
         protected List<AmenityModel> allAmenities;
         protected List<BookingModel> allBookings = new();
         DateRange selectedDates = new DateRange(DateTime.Today, DateTime.Today);
@@ -77,7 +75,7 @@ namespace PriviNix
     {
         public ObservableCollection<BookingModel> BookingList { get; set; } = new();
         public bool NoBookingsVisible => BookingList.Count == 0;
-        public string BookingsCaption => $"Bookings on {Day.ToString("ddd, MMM d", En)}";
+        public string BookingsCaption => $"Bookings on {Day.ToString("ddd, MMM d", Formats.En)}";
 
         public ICommand OnBookingSelected => new Command<BookingModel>(async booking => await CoreMethods.PushPageModel<BookingDetailPageModel>(booking));
         public ICommand OnNewBookingTapped => new Command(async () => await CoreMethods.PushPageModel<CreateBookingPageModel>(new BookingModel
@@ -126,7 +124,7 @@ namespace PriviNix
         public bool PopupIsVisible { get; set; }
 
         public string BookingIdString => $"Booking #{Booking?.Id}";
-        public string BookingDate => Booking?.Date.ToString("ddd, MMM d, yyyy", BookingBasePageModel.En);
+        public string BookingDate => Booking?.Date.ToString("ddd, MMM d, yyyy", Formats.En);
         public string BookingTimeWindiw => Booking == null ? "" : $"{BookingBasePageModel.Time(Booking.TimeFrom)} - {BookingBasePageModel.Time(Booking.TimeTo)}";
         public string PayStatus => Booking?.IsPaid == true ? "paid" : "not paid";
         public bool FeeVisible => Booking?.BookingFee > 0 || DepositVisible;

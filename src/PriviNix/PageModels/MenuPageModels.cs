@@ -71,14 +71,14 @@ namespace PriviNix
     {
         public List<BuildingModel> Buildings { get; set; }
 
-        public override async void Init(object initData) => Buildings = (await DataAccessService.GetBuildings()).Data;
+        public override async void Init(object initData) => Buildings = await DataAccessService.GetBuildings().Load();
     }
 
     public class NotificationsPageModel : FreshBasePageModel
     {
         public List<NotificationModel> Notifications { get; set; }
 
-        public override async void Init(object initData) => Notifications = (await DataAccessService.GetNotifications()).Data;
+        public override async void Init(object initData) => Notifications = await DataAccessService.GetNotifications().Load();
     }
 
     public class SettingsPageModel : FreshBasePageModel

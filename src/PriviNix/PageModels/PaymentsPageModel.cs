@@ -17,16 +17,16 @@ namespace PriviNix
         public bool SentSelected { get; set; }
         public bool ReversedSelected { get; set; }
         public bool RefundedSelected { get; set; }
-        public string ReceivedPaymentsCheckBoxImage => CheckBox(ReceivedSelected);
-        public string SentPaymentsCheckBoxImage => CheckBox(SentSelected);
-        public string ReversedPaymentsCheckBoxImage => CheckBox(ReversedSelected);
-        public string RefundedPaymentsCheckBoxImage => CheckBox(RefundedSelected);
+        public string ReceivedPaymentsCheckBoxImage => BoolToCheckBoxIconSource.Icon(ReceivedSelected);
+        public string SentPaymentsCheckBoxImage => BoolToCheckBoxIconSource.Icon(SentSelected);
+        public string ReversedPaymentsCheckBoxImage => BoolToCheckBoxIconSource.Icon(ReversedSelected);
+        public string RefundedPaymentsCheckBoxImage => BoolToCheckBoxIconSource.Icon(RefundedSelected);
 
         public override async void Init(object initData)
         {
             FilterView = new PaymentFilterView { BindingContext = this };
             await LoadFilterData();
-            allPayments = (await DataAccessService.GetPayments()).Data ?? allPayments;
+            allPayments = await DataAccessService.GetPayments().Load();
             ApplyFilter();
         }
 
@@ -56,8 +56,6 @@ namespace PriviNix
             Payments = new ObservableCollection<PaymentModel>(allPayments.Where(p => (statuses.Count == 0 || statuses.Contains(p.Status))
                 && MatchesFilter(p.BuildingId, p.UnitId, p.TenantID, p.Date, p.Amount, p.TenantName, p.Address)));
         }
-
-        static string CheckBox(bool selected) => selected ? "checkbox_checked.png" : "checkbox_unchecked.png";
     }
 
     public class PaymentsPage : PlainListPage

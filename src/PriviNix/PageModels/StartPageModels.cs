@@ -29,7 +29,7 @@ namespace PriviNix
         public Color LoginButtonBgColor => (Color)Application.Current.Resources[string.IsNullOrEmpty(UserEmail) || string.IsNullOrEmpty(UserPassword) ? "Grey-Light-1" : "Primary"];
         public bool IsBiometricsLabelVisible => authType != LocalAuthType.None;
         public string AuthString => "Enable " + AuthName;
-        public string AuthCheckBoxIcon => BioAuthEnabled ? "checkbox_checked.png" : "checkbox_unchecked.png";
+        public string AuthCheckBoxIcon => BoolToCheckBoxIconSource.Icon(BioAuthEnabled);
         public bool IsBioLoginVisible => IsBiometricsLabelVisible && Settings.BioAuthEnabled && Settings.BioEmail != "";
         public string BioLoginButtonText => "Log in with " + AuthName;
 

@@ -42,7 +42,7 @@ namespace PriviNix
 
         public string DueDate { get; set; }
         public View DueDateCalendarView { get; set; }
-        public string DueDateRowIcon => DueDateCalendarView != null ? "chevron_down.png" : "chevron_right.png";
+        public string DueDateRowIcon => RowViewIsExpandedToRowIcon.Icon(DueDateCalendarView != null);
 
         public ICommand OnShowPriorityOptionsTapped => new Command(() => PriorityOptionsVisible = !PriorityOptionsVisible);
         public ICommand OnShowCategoryOptionsTapped => new Command(() => CategoryOptionsVisible = !CategoryOptionsVisible);
@@ -130,12 +130,10 @@ namespace PriviNix
 
         void ShowChoices()
         {
-            CategoryLabelText = Join(Categories.Where(c => c.IsSelected).Select(c => c.CategoryName), "Select category");
-            TagLabelText = Join(Tags.Where(t => t.IsSelected).Select(t => t.TagName), "Select tags");
-            AssignedLabelText = Join(Users.Where(u => u.IsSelected).Select(u => u.UserFullName), "Unassigned");
+            CategoryLabelText = BaseDetailPage.Names(Categories.Where(c => c.IsSelected).Select(c => c.CategoryName), "Select category");
+            TagLabelText = BaseDetailPage.Names(Tags.Where(t => t.IsSelected).Select(t => t.TagName), "Select tags");
+            AssignedLabelText = BaseDetailPage.Names(Users.Where(u => u.IsSelected).Select(u => u.UserFullName), "Unassigned");
         }
-
-        static string Join(System.Collections.Generic.IEnumerable<string> names, string none) => names.Any() ? string.Join(", ", names) : none;
 
         async void Save()
         {

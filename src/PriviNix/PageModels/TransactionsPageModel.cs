@@ -29,8 +29,8 @@ namespace PriviNix
         public override async void Init(object initData)
         {
             FilterView = new TransactionsFilterPage(this);
-            BankAccounts = (await DataAccessService.GetBankAccounts()).Data ?? BankAccounts;
-            allTransactions = (await DataAccessService.GetTransactions()).Data ?? allTransactions;
+            BankAccounts = await DataAccessService.GetBankAccounts().Load();
+            allTransactions = await DataAccessService.GetTransactions().Load();
             ApplyFilter();
         }
 

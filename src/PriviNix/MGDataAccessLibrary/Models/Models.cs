@@ -17,7 +17,7 @@ namespace MGDataAccessLibrary.Models
     public class Selectable : Model
     {
         public bool IsSelected { get; set; }
-        public string CheckBoxImage => IsSelected ? "checkbox_checked.png" : "checkbox_unchecked.png";
+        public string CheckBoxImage => BoolToCheckBoxIconSource.Icon(IsSelected);
     }
 
     public static class Selection

@@ -22,12 +22,7 @@ namespace MGDataAccessLibrary.Services
 
         public static Task<ServiceResult<MessageResponse>> GetLatestVersion() => Get<MessageResponse>("version");
 
-        public static async Task<ServiceResult<LoginResponse>> Login(string email, string password)
-        {
-            var result = await Send<LoginResponse>(HttpMethod.Post, "login", new { Email = email, Password = password });
-            if (result.Success) Settings.AccessToken = result.Data.AccessToken;
-            return result;
-        }
+        public static Task<ServiceResult<LoginResponse>> Login(string email, string password) => Send<LoginResponse>(HttpMethod.Post, "login", new { Email = email, Password = password });
 
         public static async Task<ServiceResult<string>> ResetPassword(string email)
         {

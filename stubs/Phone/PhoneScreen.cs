@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using FormsVideoLibrary;
@@ -33,6 +34,12 @@ namespace PriviNix.Phone
 
         public void Print(string line) => output.WriteLine(line);
 
+        public string Ask(string line)
+        {
+            Print(line);
+            return readLine()?.Trim();
+        }
+
         public void Start(string serverUrl, string appVersion = InstalledVersion)
         {
             Current = this;
@@ -48,11 +55,7 @@ namespace PriviNix.Phone
                 Print($"ALERT {title}: {message} [{accept}{(cancel == null ? "" : " / " + cancel)}]");
                 return Task.FromResult(cancel != null);
             };
-            Host.Prompt = (page, title, message, accept, cancel, initialValue) =>
-            {
-                Print($"PROMPT {title}: {message}");
-                return Task.FromResult(readLine());
-            };
+            Host.Prompt = (page, title, message, accept, cancel, initialValue) => Task.FromResult(Ask($"PROMPT {title}: {message}"));
             Host.EvaluateJavaScript = (view, script) =>
             {
                 Print("JS: " + script.Trim());
@@ -104,9 +107,14 @@ namespace PriviNix.Phone
 
         public void Tap(string text) => Run(() =>
         {
+            var nth = Regex.Match(text, @"^(.+?)\s+#(\d+)$");
+            if (nth.Success)
+                text = nth.Groups[1].Value;
             var candidates = Visible(TopPage).Where(e => Shows(e, text)).ToList();
             if (candidates.Count == 0)
                 candidates = Visible(TopPage).Where(e => Shown(e)?.Contains(text) == true).ToList();
+            if (nth.Success)
+                candidates = candidates.Skip(int.Parse(nth.Groups[2].Value) - 1).Take(1).ToList();
             foreach (var element in candidates)
                 for (var e = element; e != null; e = e.Parent)
                 {

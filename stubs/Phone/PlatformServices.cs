@@ -39,21 +39,14 @@ namespace PriviNix.Phone
     {
         public Task<Tuple<Stream, string, MGFileType>> GetImageStreamAsync()
         {
-            var placeholder = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
-            var name = $"photo_{DateTime.Now:HHmmssfff}.png";
-            return Task.FromResult(Tuple.Create<Stream, string, MGFileType>(new MemoryStream(placeholder), name, MGFileType.Image));
+            var path = PhoneScreen.Current.Ask("PICK photo: the path of the file");
+            return Task.FromResult(string.IsNullOrEmpty(path) ? null : Tuple.Create<Stream, string, MGFileType>(File.OpenRead(path), Path.GetFileName(path), MGFileType.Image));
         }
     }
 
     class VideoPicker : IVideoPicker
     {
-        public Task<string> GetVideoFileAsync()
-        {
-            Directory.CreateDirectory(FileAccessHelper.Root);
-            var path = Path.Combine(FileAccessHelper.Root, $"video_{DateTime.Now:HHmmssfff}.mp4");
-            File.WriteAllBytes(path, new byte[] { 0, 0, 0, 24, 102, 116, 121, 112 });
-            return Task.FromResult(path);
-        }
+        public Task<string> GetVideoFileAsync() => Task.FromResult(PhoneScreen.Current.Ask("PICK video: the path of the file"));
     }
 
     class GoogleAnalytics : GoogleAnalyticsAbstract

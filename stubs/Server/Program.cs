@@ -13,15 +13,17 @@ public static class ServerHost
     public static void Main(string[] args)
     {
         var i = Array.IndexOf(args, "--urls");
-        var app = Start(i >= 0 ? args[i + 1] : "http://127.0.0.1:5055", Path.Combine(AppContext.BaseDirectory, "data.json"));
+        var app = Start(i >= 0 ? args[i + 1] : "http://127.0.0.1:5055", Path.Combine(AppContext.BaseDirectory, "data.json"), moveDatesToToday: true);
         Console.WriteLine("PriviNix server listening on " + string.Join(", ", app.Urls));
         app.WaitForShutdown();
     }
 
-    public static WebApplication Start(string url, string dataPath)
+    public static WebApplication Start(string url, string dataPath, bool moveDatesToToday = false)
     {
         var db = JsonSerializer.Deserialize<Db>(File.ReadAllText(dataPath), Json);
-        foreach (var c in db.Companies) c.Link();
+        foreach (var c in db.Companies) c.Link(moveDatesToToday ? DateTime.Today - db.Today.Date : TimeSpan.Zero);
+        var files = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(dataPath)), Path.GetFileNameWithoutExtension(dataPath) + "-files");
+        if (Directory.Exists(files)) Directory.Delete(files, true);
         var tokens = new ConcurrentDictionary<string, (Company C, User U)>();
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ApplicationName = typeof(ServerHost).Assembly.GetName().Name, ContentRootPath = AppContext.BaseDirectory });
         builder.Logging.ClearProviders();
@@ -101,6 +103,14 @@ public static class ServerHost
             }
             return J(c.Out(t));
         });
+        app.MapPost("/api/tickets/{id:int}/files", async (int id, HttpContext x) =>
+        {
+            var c = C(x); var t = c.Tickets.First(t => t.TicketId == id); var f = await Read<TicketFile>(x);
+            Directory.CreateDirectory(Path.Combine(files, $"{id}"));
+            await File.WriteAllBytesAsync(Path.Combine(files, $"{id}", Path.GetFileName(f.FileName)), f.Content);
+            lock (c) t.Attachments.Add(Path.GetFileName(f.FileName));
+            return J(c.Out(t));
+        });
         app.MapPost("/api/bookings", async (HttpContext x) =>
         {
             var c = C(x); var b = await Read<Booking>(x);
@@ -134,7 +144,7 @@ public static class ServerHost
     static ValueTask<T> Read<T>(HttpContext x) => x.Request.ReadFromJsonAsync<T>(Json);
     static object UserOut(User u) => new { u.UserID, UserFirstName = u.FirstName, UserLastName = u.LastName, UserEmailAddress = u.Email, u.Permissions };
 
-    class Db { public string LatestVersion; public List<Company> Companies; }
+    class Db { public DateTime Today; public string LatestVersion; public List<Company> Companies; }
     class User { public int UserID, Permissions; public string Email, Password, FirstName, LastName; }
     class Unit { public int UnitId, BuildingId; public string UnitName, ShortAddress; }
     class Building { public int BuildingId; public string BuildingName, BuildingShortAddress; public List<Unit> Units; }
@@ -152,6 +162,7 @@ public static class ServerHost
         public int? BuildingId, UnitId, TenantID, CategoryID; public List<int> TagIds = new(), AssignedUserIds = new();
         public DateTime? DueDate; public DateTime TicketCreateTime; public List<string> Attachments = new();
     }
+    class TicketFile { public string FileName; public byte[] Content; }
     class Booking
     {
         public int Id, AmenityId, BuildingId, TenantID; public DateTime Date; public string TimeFrom, TimeTo, Status, GuestList, Note, AmenityName, LinkUrl, TenantName;
@@ -167,13 +178,16 @@ public static class ServerHost
         Unit FindUnit(int? id) => Buildings.SelectMany(b => b.Units).FirstOrDefault(u => u.UnitId == id);
         string TenantName(int? id) => Tenants.Where(t => t.TenantID == id).Select(t => $"{t.TenantFirstName} {t.TenantLastName}").FirstOrDefault() ?? "";
 
-        public void Link()
+        public void Link(TimeSpan move)
         {
+            foreach (var t in Tickets) { t.TicketCreateTime += move; t.DueDate += move; }
+            foreach (var n in Notifications) n.Date += move;
+            foreach (var b in Bookings) b.Date += move;
             foreach (var b in Buildings)
                 foreach (var u in b.Units) { u.BuildingId = b.BuildingId; u.ShortAddress = $"{b.BuildingShortAddress}, Unit {u.UnitName}"; }
             foreach (var t in Tenants) t.TenantUnits = t.UnitIds.Select(i => FindUnit(i)).Where(u => u != null).ToList();
-            foreach (var p in Payments) { var u = FindUnit(p.UnitId); p.TenantName = TenantName(p.TenantID); p.BuildingId = u?.BuildingId; p.Address = u?.ShortAddress ?? ""; }
-            foreach (var t in Transactions) t.BankAccountName = BankAccounts.FirstOrDefault(a => a.BankAccountID == t.BankAccountID)?.BankAccountName;
+            foreach (var p in Payments) { var u = FindUnit(p.UnitId); p.Date += move; p.TenantName = TenantName(p.TenantID); p.BuildingId = u?.BuildingId; p.Address = u?.ShortAddress ?? ""; }
+            foreach (var t in Transactions) { t.TransactionDate += move; t.BankAccountName = BankAccounts.FirstOrDefault(a => a.BankAccountID == t.BankAccountID)?.BankAccountName; }
         }
         public Ticket Out(Ticket t)
         {

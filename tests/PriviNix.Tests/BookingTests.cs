@@ -23,7 +23,7 @@ namespace PriviNix.Tests
         [Fact]
         public async Task PendingBookingsAreApprovedOrDeclinedWithANote()
         {
-            using (var phone = OpenDay("Harbor View Apartments - 120 Harbor St", "Rooftop Lounge", 18))
+            using (var phone = OpenDay("Harbor View Apartments - 120 Harbor St", "Rooftop Lounge", 11))
             {
                 phone.Phone.Tap("John Carter");
                 phone.Phone.Tap("View guest list");
@@ -35,7 +35,7 @@ namespace PriviNix.Tests
                 var booking = (await DataAccessService.GetBookings()).Data.Single(b => b.Id == 1);
                 Assert.Equal(("Approved", "Enjoy the party"), (booking.Status, booking.Note));
             }
-            using (var phone = OpenDay("Riverside Lofts - 8 River Rd", "Guest Suite", 24))
+            using (var phone = OpenDay("Riverside Lofts - 8 River Rd", "Guest Suite", 14))
             {
                 phone.Phone.Tap("Sarah Patel");
                 phone.Phone.Type("Notes", "Closed for the holiday");
@@ -48,7 +48,7 @@ namespace PriviNix.Tests
         [Fact]
         public void NewBookingTakesAFreeSlotOnly()
         {
-            using var phone = OpenDay("Harbor View Apartments - 120 Harbor St", "Rooftop Lounge", 18);
+            using var phone = OpenDay("Harbor View Apartments - 120 Harbor St", "Rooftop Lounge", 11);
             phone.Phone.Tap("New booking");
             var model = (CreateBookingPageModel)phone.Phone.TopPage.BindingContext;
             bool Free(int hour, int minute) => model.FromTimes.Single(s => s.Time == new TimeSpan(hour, minute, 0)).IsAvailable;

@@ -32,7 +32,7 @@ namespace PriviNix.Tests
         }
 
         [Fact]
-        public void CalendarViewTwoTapsSelectARange()
+        public void CalendarViewTapsSelectARangeAndClearIt()
         {
             var calendar = new CalendarView { AllowMultipleSelection = true };
             var days = calendar.FindByName<Grid>("CalendarGrid").Children.OfType<Label>().ToList();
@@ -43,6 +43,8 @@ namespace PriviNix.Tests
             calendar.AllowMultipleSelection = false;
             Tap(days[4]);
             Assert.Equal((month.AddDays(4), month.AddDays(4)), (calendar.SelectedDates.StartDate, calendar.SelectedDates.EndDate));
+            Tap(days[4]);
+            Assert.Null(calendar.SelectedDates);
         }
     }
 }

@@ -16,15 +16,15 @@ namespace PriviNix.Tests
     {
         public readonly StringWriter Output = new StringWriter();
         public readonly Queue<string> Answers = new Queue<string>();
+        public readonly string Data = Path.GetTempFileName();
         public readonly WebApplication Server;
         public readonly PhoneScreen Phone;
 
         public TestPhone(string appVersion = PhoneScreen.InstalledVersion, bool keepPreferences = false, Func<string, string> editData = null)
         {
-            var data = Path.GetTempFileName();
             var json = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json"));
-            File.WriteAllText(data, editData == null ? json : editData(json));
-            Server = ServerHost.Start("http://127.0.0.1:0", data);
+            File.WriteAllText(Data, editData == null ? json : editData(json));
+            Server = ServerHost.Start("http://127.0.0.1:0", Data);
             if (!keepPreferences)
                 Preferences.Clear();
             ServerHost.Requests.Clear();

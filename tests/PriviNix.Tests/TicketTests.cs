@@ -55,12 +55,18 @@ namespace PriviNix.Tests
             foreach (var choice in new[] { "120 Harbor St", "1A", "John Carter", "Plumbing", "Urgent", "Maria Lopez" })
                 phone.Phone.Tap(choice);
             phone.Phone.Type("Description", "Window will not close");
+            var (photo, video) = (Path.GetTempFileName(), Path.GetTempFileName());
+            File.WriteAllBytes(photo, new byte[] { 137, 80, 78, 71, 1 });
+            File.WriteAllBytes(video, new byte[] { 0, 0, 0, 24, 102, 116, 121, 112, 2 });
+            phone.Answers.Enqueue(photo);
+            phone.Answers.Enqueue(photo);
+            phone.Answers.Enqueue(video);
+            phone.Phone.Tap("Add photo");
+            phone.Phone.Tap("x");
             phone.Phone.Tap("Add photo");
             phone.Phone.Tap("Add video");
             phone.Phone.Tap("Attach");
-            var model = (CreateTicketPageModel)phone.Phone.TopPage.BindingContext;
-            Assert.Equal(2, model.Attachments.Count);
-            phone.Phone.Tap("x");
+            var names = ((CreateTicketPageModel)phone.Phone.TopPage.BindingContext).Attachments.Select(a => a.Name).ToList();
             phone.Phone.Tap("Create");
 
             Assert.StartsWith("== Maintenance ==", phone.Screen);
@@ -69,7 +75,10 @@ namespace PriviNix.Tests
             Assert.Equal((1, 101, 1, 1), (created.BuildingId, created.UnitId, created.TenantID, created.CategoryID));
             Assert.Equal(new[] { 1 }, created.TagIds);
             Assert.Equal(new[] { 1 }, created.AssignedUserIds);
-            Assert.Single(created.Attachments, name => name.EndsWith(".mp4"));
+            Assert.Equal(names, created.Attachments);
+            var folder = Path.Combine(Path.GetDirectoryName(phone.Data), Path.GetFileNameWithoutExtension(phone.Data) + "-files", created.TicketId.ToString());
+            Assert.Equal(new[] { File.ReadAllBytes(photo), File.ReadAllBytes(video) }, names.Select(name => File.ReadAllBytes(Path.Combine(folder, name))));
+            Assert.Equal(2, Directory.GetFiles(folder).Length);
         }
 
         [Fact]
@@ -82,8 +91,8 @@ namespace PriviNix.Tests
             File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
             Preferences.Set("CapturedSignature", "signature.png");
             Preferences.Set("CapturedAudio", "missing.m4a");
+            phone.Answers.Enqueue(path);
             phone.Phone.Tap("Add video");
-            phone.Phone.Tap("Retake");
             phone.Phone.Back();
             var model = (CreateTicketPageModel)phone.Phone.TopPage.BindingContext;
             Assert.Equal(new[] { "signature.png" }, model.Attachments.Select(a => a.Name));

@@ -30,7 +30,12 @@ namespace PriviNix.Controls
 
         void OnDayTapped(DateTime date)
         {
-            if (AllowMultipleSelection && rangeStart.HasValue)
+            if (SelectedDates != null && SelectedDates.StartDate == date && SelectedDates.EndDate == date)
+            {
+                SelectedDates = null;
+                rangeStart = null;
+            }
+            else if (AllowMultipleSelection && rangeStart.HasValue)
             {
                 SelectedDates = new DateRange(rangeStart.Value, date);
                 rangeStart = null;

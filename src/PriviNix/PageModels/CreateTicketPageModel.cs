@@ -8,6 +8,7 @@ using FreshMvvm;
 using MGDataAccessLibrary.Models;
 using MGDataAccessLibrary.Services;
 using PriviNix.Models;
+using PriviNix.Services;
 using Xamarin.Forms;
 
 namespace PriviNix
@@ -17,6 +18,7 @@ namespace PriviNix
         public string Name { get; set; }
         public string FilePath { get; set; }
         public ModeTypeEnum Type { get; set; }
+        public MGFileType FileType { get; set; }
     }
 
     public class CreateTicketPageModel : FreshBasePageModel
@@ -67,7 +69,7 @@ namespace PriviNix
             using (var stream = picked.Item1)
             using (var file = File.Create(path))
                 await stream.CopyToAsync(file);
-            AddImageAttachment(ModeTypeEnum.Photo, path);
+            AddAttachment(ModeTypeEnum.Photo, path, picked.Item3);
         });
 
         public ICommand OnAddVideoTapped => new Command(async () =>
@@ -91,9 +93,10 @@ namespace PriviNix
                     TagIds = Tags.Where(t => t.IsSelected).Select(t => t.TagID).ToList(),
                     AssignedUserIds = Users.Where(u => u.IsSelected).Select(u => u.UserID).ToList(),
                     Description = Description.Trim(),
-                    WorkOrderName = WorkOrderName,
-                    Attachments = Attachments.Select(a => a.Name).ToList()
+                    WorkOrderName = WorkOrderName
                 });
+            for (var i = 0; result.Success && i < Attachments.Count; i++)
+                result = await DataAccessService.AddTicketFile(result.Data.TicketId, Attachments[i].Name, Attachments[i].FileType, File.ReadAllBytes(Attachments[i].FilePath));
             if (result.Success)
                 await CoreMethods.PopPageModel();
             else
@@ -112,19 +115,19 @@ namespace PriviNix
         public override void ReverseInit(object returnedData)
         {
             if (returnedData is string file)
-                AddAttachment(ModeTypeEnum.Video, file);
+                AddAttachment(ModeTypeEnum.Video, file, MGFileType.Video);
         }
 
-        public void AddImageAttachment(ModeTypeEnum mode, string path) => AddAttachment(mode, path);
-        public void AddSignature(ModeTypeEnum mode, string path) => AddAttachment(mode, path);
-        public void AddSoundAttachment(ModeTypeEnum mode, string path) => AddAttachment(mode, path);
-        public void AddPdfAttachment(ModeTypeEnum mode, string path) => AddAttachment(mode, path);
+        public void AddImageAttachment(ModeTypeEnum mode, string path) => AddAttachment(mode, path, MGFileType.Image);
+        public void AddSignature(ModeTypeEnum mode, string path) => AddAttachment(mode, path, MGFileType.Image);
+        public void AddSoundAttachment(ModeTypeEnum mode, string path) => AddAttachment(mode, path, MGFileType.Audio);
+        public void AddPdfAttachment(ModeTypeEnum mode, string path) => AddAttachment(mode, path, MGFileType.Pdf);
         public string OpenFreeHandEditField(string field, string text) => text;
 
-        void AddAttachment(ModeTypeEnum mode, string path)
+        void AddAttachment(ModeTypeEnum mode, string path, MGFileType fileType)
         {
             if (!string.IsNullOrEmpty(path) && !Attachments.Any(a => a.FilePath == path))
-                Attachments.Add(new TicketAttachment { Name = Path.GetFileName(path), FilePath = path, Type = mode });
+                Attachments.Add(new TicketAttachment { Name = Path.GetFileName(path), FilePath = path, Type = mode, FileType = fileType });
         }
     }
 }

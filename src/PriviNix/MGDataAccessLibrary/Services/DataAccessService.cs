@@ -49,6 +49,7 @@ namespace MGDataAccessLibrary.Services
         public static Task<ServiceResult<List<BookingModel>>> GetBookings() => Get<List<BookingModel>>("bookings");
         public static Task<ServiceResult<TicketModel>> UpdateTicket(TicketModel ticket) => Send<TicketModel>(HttpMethod.Put, $"tickets/{ticket.TicketId}", ticket);
         public static Task<ServiceResult<TicketModel>> CreateTicket(TicketModel ticket) => Send<TicketModel>(HttpMethod.Post, "tickets", ticket);
+        public static Task<ServiceResult<TicketModel>> AddTicketFile(int ticketId, string fileName, PriviNix.Services.MGFileType fileType, byte[] content) => Send<TicketModel>(HttpMethod.Post, $"tickets/{ticketId}/files", new { FileName = fileName, FileType = fileType, Content = content });
         public static Task<ServiceResult<BookingModel>> CreateBooking(BookingModel booking) => Send<BookingModel>(HttpMethod.Post, "bookings", booking);
         public static Task<ServiceResult<BookingModel>> DecideBooking(int id, bool approve, string note) => Send<BookingModel>(HttpMethod.Post, $"bookings/{id}/{(approve ? "approve" : "decline")}", new { Note = note });
 

@@ -72,8 +72,6 @@ namespace PriviNix.Phone
             get
             {
                 var page = Application.Current.MainPage;
-                if (page.Navigation.ModalStack.Count > 0)
-                    page = page.Navigation.ModalStack.Last();
                 while (true)
                 {
                     if (page is MasterDetailPage master)
@@ -155,9 +153,7 @@ namespace PriviNix.Phone
             var page = TopPage;
             if (page.SendBackButtonPressed())
                 return;
-            if (page.Navigation.ModalStack.Count > 0)
-                page.Navigation.PopModalAsync();
-            else if (page.Navigation.NavigationStack.Count > 1)
+            if (page.Navigation.NavigationStack.Count > 1)
                 page.Navigation.PopAsync();
         });
 

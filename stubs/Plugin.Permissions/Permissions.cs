@@ -1,6 +1,4 @@
-// Stand-in for Plugin.Permissions: permission states kept per permission type; the host grants or denies.
-using System;
-using System.Collections.Generic;
+// Stand-in for Plugin.Permissions: every permission the app checks is granted.
 using System.Threading.Tasks;
 using Plugin.Permissions.Abstractions;
 
@@ -18,9 +16,7 @@ namespace Plugin.Permissions
     public class CrossPermissions
     {
         public static CrossPermissions Current { get; } = new CrossPermissions();
-        public readonly Dictionary<Type, PermissionStatus> Statuses = new Dictionary<Type, PermissionStatus>();
 
-        public Task<PermissionStatus> CheckPermissionStatusAsync<T>() where T : BasePermission, new()
-            => Task.FromResult(Statuses.TryGetValue(typeof(T), out var s) ? s : PermissionStatus.Unknown);
+        public Task<PermissionStatus> CheckPermissionStatusAsync<T>() where T : BasePermission, new() => Task.FromResult(PermissionStatus.Granted);
     }
 }

@@ -15,7 +15,6 @@ namespace Xamarin.Essentials
         public static void Set(string key, string value) => Values[key] = value;
         public static void Set(string key, bool value) => Values[key] = value;
         public static void Set(string key, int value) => Values[key] = value;
-        public static bool ContainsKey(string key) => Values.ContainsKey(key);
         public static void Remove(string key) => Values.Remove(key);
         public static void Clear() => Values.Clear();
     }
@@ -25,7 +24,6 @@ namespace Xamarin.Essentials
         public static Action<string> Host;
 
         public static Task OpenAsync(string uri) { Host?.Invoke(uri); return Task.CompletedTask; }
-        public static Task OpenAsync(Uri uri) => OpenAsync(uri.ToString());
         public static Task OpenAsync(OpenFileRequest request) => OpenAsync(request.File.FullPath);
     }
 

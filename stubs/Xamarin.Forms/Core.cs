@@ -111,16 +111,14 @@ namespace Xamarin.Forms
 
     public sealed class Binding
     {
-        public Binding() { }
         public Binding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null, object converterParameter = null, string stringFormat = null, object source = null)
         {
-            Path = path; Mode = mode; Converter = converter; ConverterParameter = converterParameter; StringFormat = stringFormat; Source = source;
+            Path = path; Mode = mode; Converter = converter; StringFormat = stringFormat; Source = source;
         }
         public BindingMode Mode { get; set; }
         public string StringFormat { get; set; }
         public string Path { get; set; }
         public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
         public object Source { get; set; }
     }
 
@@ -152,7 +150,7 @@ namespace Xamarin.Forms
             object v = _prop.DefaultValue;
             if (Resolve(out var value))
             {
-                v = _b.Converter != null ? _b.Converter.Convert(value, _prop.ReturnType, _b.ConverterParameter, CultureInfo.CurrentUICulture) : value;
+                v = _b.Converter != null ? _b.Converter.Convert(value, _prop.ReturnType, null, CultureInfo.CurrentUICulture) : value;
                 if (v != null && !string.IsNullOrEmpty(_b.StringFormat)) v = string.Format(_b.StringFormat, v);
             }
             _target.Set(_prop, v, BindableObject.Local, true, false);
@@ -192,7 +190,7 @@ namespace Xamarin.Forms
             if (pi != null && pi.CanWrite) type = pi.PropertyType;
             else if (o is BindableObject && (bp = Reflect.FindProperty(o.GetType(), last)) != null) type = bp.ReturnType;
             else return;
-            if (_b.Converter != null) v = _b.Converter.ConvertBack(v, type, _b.ConverterParameter, CultureInfo.CurrentUICulture);
+            if (_b.Converter != null) v = _b.Converter.ConvertBack(v, type, null, CultureInfo.CurrentUICulture);
             try { v = TypeConv.Convert(v, type); } catch { return; }
             _writing = true;
             try { if (bp != null) ((BindableObject)o).SetValue(bp, v); else pi.SetValue(o, v); }

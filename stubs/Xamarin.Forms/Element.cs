@@ -128,12 +128,9 @@ namespace Xamarin.Forms
 
     public interface INavigation
     {
-        IReadOnlyList<Page> ModalStack { get; }
         IReadOnlyList<Page> NavigationStack { get; }
         Task<Page> PopAsync();
-        Task<Page> PopModalAsync();
         Task PushAsync(Page page);
-        Task PushModalAsync(Page page);
     }
 
     sealed class NavigationProxy : INavigation
@@ -146,11 +143,8 @@ namespace Xamarin.Forms
             return null;
         }
         public IReadOnlyList<Page> NavigationStack => Nav()?.Stack.ToList() ?? new List<Page>();
-        public IReadOnlyList<Page> ModalStack => Application.Current.ModalStack;
         public Task<Page> PopAsync() => Nav().PopAsync();
         public Task PushAsync(Page page) => Nav().PushAsync(page);
-        public Task<Page> PopModalAsync() => Application.Current.PopModal();
-        public Task PushModalAsync(Page page) => Application.Current.PushModal(page);
     }
 }
 

@@ -35,13 +35,7 @@ namespace Xamarin.Forms
             Disappearing?.Invoke(this, EventArgs.Empty);
         }
 
-        protected virtual bool OnBackButtonPressed()
-        {
-            var app = Parent as Application;
-            if (app == null || app.MainPage == this || !app.ModalStack.Contains(this)) return false;
-            app.PopModal();
-            return true;
-        }
+        protected virtual bool OnBackButtonPressed() => false;
 
         public bool SendBackButtonPressed() => OnBackButtonPressed();
         public Task DisplayAlert(string title, string message, string cancel) => Host.Alert?.Invoke(this, title, message, cancel, null) ?? Task.FromResult(false);
@@ -129,11 +123,9 @@ namespace Xamarin.Forms
         public static Application Current { get; set; }
         public Application() { Current = this; }
         Page _mainPage;
-        readonly List<Page> _modal = new List<Page>();
         ResourceDictionary _resources;
         public ResourceDictionary Resources { get => _resources ?? (_resources = new ResourceDictionary()); set { _resources = value; if (ResourceDictionary.ImplicitStyles > 0) RefreshStylesDeep(); } }
-        public IReadOnlyList<Page> ModalStack => _modal.ToList();
-        public override IEnumerable<Element> LogicalChildren => BP.One(_mainPage).Concat(_modal);
+        public override IEnumerable<Element> LogicalChildren => BP.One(_mainPage);
 
         public Page MainPage
         {
@@ -141,34 +133,12 @@ namespace Xamarin.Forms
             set
             {
                 if (_mainPage == value) return;
-                foreach (var m in Enumerable.Reverse(_modal.ToList())) { _modal.Remove(m); m.SendDisappearing(); m.Parent = null; }
                 var old = _mainPage;
                 old?.SendDisappearing();
                 _mainPage = value;
                 Adopt(old, value);
                 value?.SendAppearing();
             }
-        }
-
-        internal Task PushModal(Page page)
-        {
-            var below = _modal.LastOrDefault() ?? _mainPage;
-            _modal.Add(page);
-            page.Parent = this;
-            below?.SendDisappearing();
-            page.SendAppearing();
-            return Task.CompletedTask;
-        }
-
-        internal Task<Page> PopModal()
-        {
-            if (_modal.Count == 0) return Task.FromResult<Page>(null);
-            var top = _modal[_modal.Count - 1];
-            _modal.RemoveAt(_modal.Count - 1);
-            top.SendDisappearing();
-            (_modal.LastOrDefault() ?? _mainPage)?.SendAppearing();
-            top.Parent = null;
-            return Task.FromResult(top);
         }
 
         protected virtual void OnStart() { }

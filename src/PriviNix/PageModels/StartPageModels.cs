@@ -26,7 +26,7 @@ namespace PriviNix
         public bool ResetPasswordViewIsVisible { get; set; }
         public bool BioAuthEnabled { get; set; } = Settings.BioAuthEnabled;
 
-        public Color LoginButtonBgColor => (Color)Application.Current.Resources[string.IsNullOrEmpty(UserEmail) || string.IsNullOrEmpty(UserPassword) ? "Grey-Light-1" : "Primary"];
+        public Color LoginButtonBgColor => ResourceColor.Get(string.IsNullOrEmpty(UserEmail) || string.IsNullOrEmpty(UserPassword) ? "Grey-Light-1" : "Primary");
         public bool IsBiometricsLabelVisible => authType != LocalAuthType.None;
         public string AuthString => "Enable " + AuthName;
         public string AuthCheckBoxIcon => BoolToCheckBoxIconSource.Icon(BioAuthEnabled);
@@ -52,7 +52,7 @@ namespace PriviNix
         public ICommand OnSubmitResetPasswordTapped => new Command(async () =>
         {
             var result = await DataAccessService.ResetPassword(UserEmail);
-            await CoreMethods.DisplayAlert("Reset Password", result.Message, "OK");
+            await CoreMethods.DisplayAlert("Reset Password", result.Data?.Message ?? result.Message, "OK");
             ResetPasswordViewIsVisible = !result.Success;
         });
 

@@ -24,12 +24,7 @@ namespace MGDataAccessLibrary.Services
 
         public static Task<ServiceResult<LoginResponse>> Login(string email, string password) => Send<LoginResponse>(HttpMethod.Post, "login", new { Email = email, Password = password });
 
-        public static async Task<ServiceResult<string>> ResetPassword(string email)
-        {
-            var result = await Send<MessageResponse>(HttpMethod.Post, "resetpassword", new { Email = email });
-            var message = result.Data?.Message ?? result.Message;
-            return new ServiceResult<string> { Success = result.Success, Data = message, Message = message };
-        }
+        public static Task<ServiceResult<MessageResponse>> ResetPassword(string email) => Send<MessageResponse>(HttpMethod.Post, "resetpassword", new { Email = email });
 
         public static async Task<List<T>> Load<T>(this Task<ServiceResult<List<T>>> call) => (await call).Data ?? new List<T>();
 

@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 
 namespace PriviNix {
 
@@ -43,20 +44,20 @@ namespace PriviNix {
         }
 
         private void InitializeComponent() {
-            var nameScope = Xamarin.Forms.Internals.NameScope.GetNameScope(this) ?? new Xamarin.Forms.Internals.NameScope();
-            Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
+            var nameScope = NameScope.GetNameScope(this) ?? new NameScope();
+            NameScope.SetNameScope(this, nameScope);
             nameScope.RegisterName("ThisView", this);
 
             Title = "New ticket";
             var stack = new StackLayout { Padding = new Thickness(21, 17), Spacing = 8 };
             stack.Children.Add(new Label { Text = "New ticket", Style = (Style)FindResource("PageTitle") });
 
-            AddList(stack, "Building", "Buildings", CreateBuildingTemplate());
-            AddList(stack, "Unit", "Units", CreateUnitTemplate());
-            AddList(stack, "Tenant", "Tenants", CreateTenantTemplate());
-            AddList(stack, "Category", "Categories", CreateCategoryItemTemplate());
-            AddList(stack, "Tags", "Tags", CreateTagItemTemplate());
-            AddList(stack, "Assigned", "Users", new DataTemplate(LoadDataTemplate));
+            PlainListPage.AddList(stack, "Building", "Buildings", CreateBuildingTemplate());
+            PlainListPage.AddList(stack, "Unit", "Units", CreateUnitTemplate());
+            PlainListPage.AddList(stack, "Tenant", "Tenants", CreateTenantTemplate());
+            PlainListPage.AddList(stack, "Category", "Categories", CreateCategoryItemTemplate());
+            PlainListPage.AddList(stack, "Tags", "Tags", CreateTagItemTemplate());
+            PlainListPage.AddList(stack, "Assigned", "Users", new DataTemplate(LoadDataTemplate));
 
             var description = new Editor { Placeholder = "Description", AutomationId = "Description", AutoSize = EditorAutoSizeOption.TextChanges, FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Editor)) };
             description.SetBinding(Editor.TextProperty, "Description", BindingMode.TwoWay);
@@ -66,37 +67,16 @@ namespace PriviNix {
             workOrderName.SetBinding(Entry.TextProperty, "WorkOrderName", BindingMode.TwoWay);
             stack.Children.Add(workOrderName);
 
-            AddList(stack, "Attachments", "Attachments", CreateAttachmentTemplate());
+            PlainListPage.AddList(stack, "Attachments", "Attachments", CreateAttachmentTemplate());
 
+            var primary = ResourceColor.Get("Primary");
             var buttons = new StackLayout { Orientation = StackOrientation.Horizontal };
-            buttons.Children.Add(CreateButton("Add photo", "OnAddPhotoTapped", Color.Transparent, (Color)FindResource("Primary")));
-            buttons.Children.Add(CreateButton("Add video", "OnAddVideoTapped", Color.Transparent, (Color)FindResource("Primary")));
+            buttons.Children.Add(PlainListPage.CreateButton("Add photo", "OnAddPhotoTapped", Color.Transparent, primary));
+            buttons.Children.Add(PlainListPage.CreateButton("Add video", "OnAddVideoTapped", Color.Transparent, primary));
             stack.Children.Add(buttons);
-            stack.Children.Add(CreateButton("Create", "OnCreateTapped", (Color)FindResource("Primary"), Color.White));
+            stack.Children.Add(PlainListPage.CreateButton("Create", "OnCreateTapped", primary, Color.White));
 
             Content = new ScrollView { Content = stack };
-        }
-
-        private void AddList(StackLayout stack, string caption, string itemsPath, DataTemplate template) {
-            stack.Children.Add(new Label {
-                Text = caption,
-                FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
-                TextColor = (Color)FindResource("Grey-Light-1")
-            });
-            var list = new PriviNix.Controls.NestedListView {
-                HasUnevenRows = true,
-                SeparatorVisibility = SeparatorVisibility.None,
-                SelectionMode = ListViewSelectionMode.None,
-                ItemTemplate = template
-            };
-            list.SetBinding(ListView.ItemsSourceProperty, itemsPath);
-            stack.Children.Add(list);
-        }
-
-        private Button CreateButton(string text, string commandPath, Color background, Color textColor) {
-            var button = new Button { Text = text, BackgroundColor = background, TextColor = textColor };
-            button.SetBinding(Button.CommandProperty, commandPath);
-            return button;
         }
     }
 }

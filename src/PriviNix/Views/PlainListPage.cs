@@ -42,9 +42,24 @@ namespace PriviNix
 
         protected void AddButton(string text, string command)
         {
-            var button = new Button { Text = text, TextColor = (Color)Application.Current.Resources["Primary"], BackgroundColor = Color.Transparent };
-            button.SetBinding(Button.CommandProperty, command);
-            Buttons.Children.Add(button);
+            Buttons.Children.Add(CreateButton(text, command, Color.Transparent, ResourceColor.Get("Primary")));
+        }
+
+        internal static ListView AddList(StackLayout stack, string caption, string itemsPath, DataTemplate template)
+        {
+            if (caption != null)
+                stack.Children.Add(new Label { Text = caption, FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), TextColor = ResourceColor.Get("Grey-Light-1") });
+            var list = new PriviNix.Controls.NestedListView { HasUnevenRows = true, SeparatorVisibility = SeparatorVisibility.None, SelectionMode = ListViewSelectionMode.None, ItemTemplate = template };
+            list.SetBinding(ListView.ItemsSourceProperty, itemsPath);
+            stack.Children.Add(list);
+            return list;
+        }
+
+        internal static Button CreateButton(string text, string commandPath, Color background, Color textColor)
+        {
+            var button = new Button { Text = text, BackgroundColor = background, TextColor = textColor };
+            button.SetBinding(Button.CommandProperty, commandPath);
+            return button;
         }
 
         protected void AddFilter()

@@ -11,9 +11,9 @@ namespace PriviNix
             for (int i = 0; i < rows.Length; i += 2)
             {
                 var parts = rows[i + 1].Split('|');
-                var value = new Label { FontAttributes = FontAttributes.Bold, TextColor = (Color)Application.Current.Resources["Grey-Dark-1"] };
+                var value = new Label { FontAttributes = FontAttributes.Bold, TextColor = ResourceColor.Get("Grey-Dark-1") };
                 value.SetBinding(Label.TextProperty, new Binding(parts[0], stringFormat: parts.Length > 1 ? parts[1] : null));
-                stack.Children.Add(new Label { Text = rows[i], FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), TextColor = (Color)Application.Current.Resources["Grey-Mid-1"] });
+                stack.Children.Add(new Label { Text = rows[i], FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), TextColor = ResourceColor.Get("Grey-Mid-1") });
                 stack.Children.Add(value);
             }
             Content = new ScrollView { Content = stack };

@@ -11,7 +11,11 @@ namespace PriviNix
         public static string AccessToken
         {
             get => Get(APIkeys.AccessToken);
-            set { Set(APIkeys.AccessToken, value); Preferences.Set("RefToken", value ?? ""); }
+            set
+            {
+                Set(APIkeys.AccessToken, value);
+                Preferences.Set("RefToken", value ?? "");
+            }
         }
 
         public static string UserFirstName { get => Get(APIkeys.UserFirstName); set => Set(APIkeys.UserFirstName, value); }

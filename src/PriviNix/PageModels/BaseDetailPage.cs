@@ -46,9 +46,17 @@ namespace PriviNix
             RefreshUnits();
         });
 
-        public ICommand OnUnitTapped => new Command<UnitModel>(unit => { unit.IsSelected = !unit.IsSelected; RaisePropertyChanged(nameof(SelectedUnitString)); });
+        public ICommand OnUnitTapped => new Command<UnitModel>(unit =>
+        {
+            unit.IsSelected = !unit.IsSelected;
+            RaisePropertyChanged(nameof(SelectedUnitString));
+        });
 
-        public ICommand OnTenantTapped => new Command<TenantModel>(tenant => { tenant.IsSelected = !tenant.IsSelected; RaisePropertyChanged(nameof(SelectedTenantString)); });
+        public ICommand OnTenantTapped => new Command<TenantModel>(tenant =>
+        {
+            tenant.IsSelected = !tenant.IsSelected;
+            RaisePropertyChanged(nameof(SelectedTenantString));
+        });
 
         public ICommand OnExpandFilterTapped => new Command<string>(ToggleFilterSection);
 
@@ -66,17 +74,31 @@ namespace PriviNix
 
         public ICommand OnFilterTapped => new Command(() => FilterVisible = !FilterVisible);
 
-        public ICommand OnApplyFilterTapped => new Command(() => { FilterVisible = false; ApplyFilter(); });
+        public ICommand OnApplyFilterTapped => new Command(() =>
+        {
+            FilterVisible = false;
+            ApplyFilter();
+        });
 
         protected virtual void ToggleFilterSection(string section)
         {
             switch (section)
             {
-                case "Buildings": FilterBuildingsExpanded = !FilterBuildingsExpanded; break;
-                case "Units": FilterUnitsExpanded = !FilterUnitsExpanded; break;
-                case "Tenants": FilterTenantsExpanded = !FilterTenantsExpanded; break;
-                case "Status": FilterStatusExpanded = !FilterStatusExpanded; break;
-                case "DueDates": FilterDueDateExpanded = !FilterDueDateExpanded; break;
+                case "Buildings":
+                    FilterBuildingsExpanded = !FilterBuildingsExpanded;
+                    break;
+                case "Units":
+                    FilterUnitsExpanded = !FilterUnitsExpanded;
+                    break;
+                case "Tenants":
+                    FilterTenantsExpanded = !FilterTenantsExpanded;
+                    break;
+                case "Status":
+                    FilterStatusExpanded = !FilterStatusExpanded;
+                    break;
+                case "DueDates":
+                    FilterDueDateExpanded = !FilterDueDateExpanded;
+                    break;
             }
         }
 

@@ -28,7 +28,15 @@ namespace PriviNix
         public ObservableCollection<AmenityModel> Amenities { get; set; }
         public BuildingModel SelectedBuilding { get; set; }
         public AmenityModel SelectedAmenity { get; set; }
-        public DateRange SelectedDates { get => selectedDates; set { selectedDates = value; Refresh(); } }
+        public DateRange SelectedDates
+        {
+            get => selectedDates;
+            set
+            {
+                selectedDates = value;
+                Refresh();
+            }
+        }
         protected DateTime Day => (SelectedDates?.StartDate ?? DateTime.Today).Date;
 
         public ICommand OnBuildingSelected => new Command<BuildingModel>(SelectBuilding);
@@ -192,11 +200,23 @@ namespace PriviNix
         public string FromTimeString => "From: " + (FromTime == null ? "choose a time" : Time(FromTime.Time));
         public string ToTimeString => "To: " + (ToTime == null ? "choose a time" : Time(ToTime.Time));
 
-        public ICommand OnTenantTapped => new Command<TenantModel>(tenant => { Tenants.SelectOnly(tenant); SelectedTenant = tenant; });
+        public ICommand OnTenantTapped => new Command<TenantModel>(tenant =>
+        {
+            Tenants.SelectOnly(tenant);
+            SelectedTenant = tenant;
+        });
         public ICommand OnFromTimeSelected => new Command<TimeSlot>(SelectFromTime);
         public ICommand OnToTimeSelected => new Command<TimeSlot>(SelectToTime);
-        public ICommand OnFromTimeCaptionTapped => new Command(() => { FromTimesVisible = !FromTimesVisible; ToTimesVisible = false; });
-        public ICommand OnToTimeCaptionTapped => new Command(() => { ToTimesVisible = !ToTimesVisible; FromTimesVisible = false; });
+        public ICommand OnFromTimeCaptionTapped => new Command(() =>
+        {
+            FromTimesVisible = !FromTimesVisible;
+            ToTimesVisible = false;
+        });
+        public ICommand OnToTimeCaptionTapped => new Command(() =>
+        {
+            ToTimesVisible = !ToTimesVisible;
+            FromTimesVisible = false;
+        });
         public ICommand OnBookTapped => new Command(Book);
         public ICommand OnCancelTapped => new Command(async () => await CoreMethods.PopPageModel());
 

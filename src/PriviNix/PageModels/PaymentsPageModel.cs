@@ -34,20 +34,32 @@ namespace PriviNix
         {
             switch (status)
             {
-                case "Received": ReceivedSelected = !ReceivedSelected; break;
-                case "Sent": SentSelected = !SentSelected; break;
-                case "Reversed": ReversedSelected = !ReversedSelected; break;
-                case "Refunded": RefundedSelected = !RefundedSelected; break;
+                case "Received":
+                    ReceivedSelected = !ReceivedSelected;
+                    break;
+                case "Sent":
+                    SentSelected = !SentSelected;
+                    break;
+                case "Reversed":
+                    ReversedSelected = !ReversedSelected;
+                    break;
+                case "Refunded":
+                    RefundedSelected = !RefundedSelected;
+                    break;
             }
             SelectedStatusFlagsString = Names(SelectedStatuses().Select(s => s == PaymentStatuses.Sent ? "Submitted" : s == PaymentStatuses.Reveresed ? "Reversed" : s.ToString()));
         }
 
         IEnumerable<PaymentStatuses> SelectedStatuses()
         {
-            if (ReceivedSelected) yield return PaymentStatuses.Received;
-            if (SentSelected) yield return PaymentStatuses.Sent;
-            if (ReversedSelected) yield return PaymentStatuses.Reveresed;
-            if (RefundedSelected) yield return PaymentStatuses.Refunded;
+            if (ReceivedSelected)
+                yield return PaymentStatuses.Received;
+            if (SentSelected)
+                yield return PaymentStatuses.Sent;
+            if (ReversedSelected)
+                yield return PaymentStatuses.Reveresed;
+            if (RefundedSelected)
+                yield return PaymentStatuses.Refunded;
         }
 
         public override void ApplyFilter()

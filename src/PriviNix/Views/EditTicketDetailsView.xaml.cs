@@ -242,5 +242,5 @@ namespace PriviNix.Views
 			option.Children.Add(new Label { Text = text, TextColor = GetColor(colorKey) });
 			return option;
 		}
-}
+	}
 }

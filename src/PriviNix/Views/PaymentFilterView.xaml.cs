@@ -298,5 +298,5 @@ namespace PriviNix.Views
 
             return new ViewCell { View = layout };
         }
-}
+    }
 }

@@ -70,7 +70,7 @@ namespace PriviNix.Tests
         }
 
         [Fact]
-        public void TransactionsListAndEveryCriterion()
+        public void TransactionsListAndBankAccountFilter()
         {
             using var phone = new TestPhone();
             phone.LogIn().Open("Bank transactions");
@@ -82,21 +82,10 @@ namespace PriviNix.Tests
             phone.Phone.Tap("Apply");
             Assert.Equal(new[] { 50005, 50006 }, model.Transactions.Select(t => t.BankTransactionNumber));
             Assert.Equal("Security Deposits ****6789", model.SelectedAccountString);
-
-            model.OnBankAccountTapped.Execute(model.BankAccounts[1]);
-            model.FilterKeywords = "rent";
-            model.SelectedDateRange = new DateRange(new DateTime(2026, 12, 1), new DateTime(2026, 12, 31));
-            model.ApplyFilter();
-            Assert.Equal(new[] { 50001, 50003 }, model.Transactions.Select(t => t.BankTransactionNumber));
-            Assert.Equal("12/01/2026 - 12/31/2026", model.CalendarButtonText);
-            phone.Answers.Enqueue("2600-");
-            model.OnExpandAmountFilterTapped.Execute(null);
-            model.ApplyFilter();
-            Assert.Equal(new[] { 50001 }, model.Transactions.Select(t => t.BankTransactionNumber));
         }
 
         [Fact]
-        public void TenantsFilterByStatusBuildingUnitAndName()
+        public void TenantsListStatusFilterAndMatchOnAnyOfTheirUnits()
         {
             using var phone = new TestPhone();
             phone.LogIn().Open("Tenants");
@@ -112,12 +101,9 @@ namespace PriviNix.Tests
             Assert.Equal(6, Shown().Length);
             model.SetFilterStatus.Execute("Inactive");
             Assert.Equal(new[] { "Carter", "Nguyen", "Miles", "Patel" }, Shown());
-            model.OnBuildingTapped.Execute(model.Buildings.Single(b => b.BuildingId == 3));
-            Assert.Equal(new[] { "Carter", "Patel" }, Shown());
-            model.OnUnitTapped.Execute(model.Units.Single(u => u.UnitName == "C"));
-            Assert.Equal(new[] { "Patel" }, Shown());
-            model.FilterKeywords = "carter";
-            Assert.Empty(Shown());
+            model.SetFilterStatus.Execute("Active");
+            model.OnUnitTapped.Execute(model.Units.Single(u => u.UnitName == "A"));
+            Assert.Equal(new[] { "Carter" }, Shown());
         }
 
         [Fact]

@@ -21,7 +21,10 @@ namespace PriviNix.Phone
             }
             if (File.Exists(StorageFile))
                 foreach (var pair in JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(StorageFile)))
-                    Preferences.Values[pair.Key] = pair.Value[0] == 'b' ? bool.Parse(pair.Value.Substring(2)) : pair.Value[0] == 'i' ? int.Parse(pair.Value.Substring(2)) : (object)pair.Value.Substring(2);
+                    if (pair.Value[0] == 'k')
+                        SecureStorage.Values[pair.Key] = pair.Value.Substring(2);
+                    else
+                        Preferences.Values[pair.Key] = pair.Value[0] == 'b' ? bool.Parse(pair.Value.Substring(2)) : pair.Value[0] == 'i' ? int.Parse(pair.Value.Substring(2)) : (object)pair.Value.Substring(2);
             var phone = new PhoneScreen(Console.Out, Console.ReadLine);
             phone.Start(server, version);
             phone.Show();
@@ -48,6 +51,8 @@ namespace PriviNix.Phone
             var stored = new Dictionary<string, string>();
             foreach (var pair in Preferences.Values)
                 stored[pair.Key] = (pair.Value is bool ? "b:" : pair.Value is int ? "i:" : "s:") + pair.Value;
+            foreach (var pair in SecureStorage.Values)
+                stored[pair.Key] = "k:" + pair.Value;
             File.WriteAllText(StorageFile, JsonConvert.SerializeObject(stored));
         }
     }

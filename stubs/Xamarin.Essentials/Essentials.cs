@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials: in-memory Preferences, Launcher handed to the host, device and version facts set by the host.
+// Stand-in for Xamarin.Essentials: in-memory Preferences and SecureStorage (no keystore here), Launcher handed to the host, device and version facts set by the host.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -17,6 +17,14 @@ namespace Xamarin.Essentials
         public static void Set(string key, int value) => Values[key] = value;
         public static void Remove(string key) => Values.Remove(key);
         public static void Clear() => Values.Clear();
+    }
+
+    public static class SecureStorage
+    {
+        public static readonly Dictionary<string, string> Values = new Dictionary<string, string>();
+
+        public static Task<string> GetAsync(string key) => Task.FromResult(Values.TryGetValue(key, out var v) ? v : null);
+        public static Task SetAsync(string key, string value) { Values[key] = value; return Task.CompletedTask; }
     }
 
     public static class Launcher

@@ -1,6 +1,7 @@
 using System.Linq;
 using PriviNix.Phone;
 using PriviNix.Server;
+using Xamarin.Essentials;
 using Xunit;
 
 namespace PriviNix.Tests
@@ -66,6 +67,7 @@ namespace PriviNix.Tests
             {
                 first.Phone.Tap("Enable Touch ID");
                 first.LogIn();
+                Assert.DoesNotContain("Manager123", Preferences.Values.Values);
             }
             using var phone = new TestPhone(keepPreferences: true);
             phone.Phone.Tap("Log in with Touch ID");

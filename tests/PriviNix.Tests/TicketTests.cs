@@ -67,6 +67,11 @@ namespace PriviNix.Tests
             phone.Phone.Tap("Add video");
             phone.Phone.Tap("Attach");
             var names = ((CreateTicketPageModel)phone.Phone.TopPage.BindingContext).Attachments.Select(a => a.Name).ToList();
+            var files = Path.Combine(Path.GetDirectoryName(phone.Data), Path.GetFileNameWithoutExtension(phone.Data) + "-files");
+            var blockedVideo = Directory.CreateDirectory(Path.Combine(files, "7", names[1]));
+            phone.Phone.Tap("Create");
+            Assert.Contains("ALERT New ticket: The server answered 500.", phone.Log);
+            blockedVideo.Delete();
             phone.Phone.Tap("Create");
 
             Assert.StartsWith("== Maintenance ==", phone.Screen);
@@ -76,7 +81,7 @@ namespace PriviNix.Tests
             Assert.Equal(new[] { 1 }, created.TagIds);
             Assert.Equal(new[] { 1 }, created.AssignedUserIds);
             Assert.Equal(names, created.Attachments);
-            var folder = Path.Combine(Path.GetDirectoryName(phone.Data), Path.GetFileNameWithoutExtension(phone.Data) + "-files", created.TicketId.ToString());
+            var folder = Path.Combine(files, created.TicketId.ToString());
             Assert.Equal(new[] { File.ReadAllBytes(photo), File.ReadAllBytes(video) }, names.Select(name => File.ReadAllBytes(Path.Combine(folder, name))));
             Assert.Equal(2, Directory.GetFiles(folder).Length);
         }

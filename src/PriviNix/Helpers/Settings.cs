@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Xamarin.Essentials;
 
 namespace PriviNix
@@ -31,7 +32,13 @@ namespace PriviNix
 
         public static bool BioAuthEnabled { get => Preferences.Get("BioAuthEnabled", false); set => Preferences.Set("BioAuthEnabled", value); }
         public static string BioEmail { get => Get("BioEmail"); set => Set("BioEmail", value); }
-        public static string BioPassword { get => Get("BioPassword"); set => Set("BioPassword", value); }
+        public static async Task<string> GetBioPassword() => await SecureStorage.GetAsync("BioPassword") ?? "";
+
+        public static Task SetBioPassword(string value)
+        {
+            Preferences.Remove("BioPassword");
+            return SecureStorage.SetAsync("BioPassword", value ?? "");
+        }
 
         public static void ClearUser()
         {

@@ -24,6 +24,7 @@ namespace PriviNix
     public class CreateTicketPageModel : FreshBasePageModel
     {
         List<TenantModel> allTenants;
+        TicketModel created;
 
         public ObservableCollection<BuildingModel> Buildings { get; set; }
         public ObservableCollection<UnitModel> Units { get; set; }
@@ -84,6 +85,7 @@ namespace PriviNix
             var building = Buildings.FirstOrDefault(b => b.IsSelected);
             var result = building == null || string.IsNullOrWhiteSpace(Description)
                 ? new ServiceResult<TicketModel> { Message = "Choose a building and enter a description." }
+                : created != null ? new ServiceResult<TicketModel> { Success = true, Data = created }
                 : await DataAccessService.CreateTicket(new TicketModel
                 {
                     BuildingId = building.BuildingId,
@@ -96,7 +98,11 @@ namespace PriviNix
                     WorkOrderName = WorkOrderName
                 });
             for (var i = 0; result.Success && i < Attachments.Count; i++)
-                result = await DataAccessService.AddTicketFile(result.Data.TicketId, Attachments[i].Name, Attachments[i].FileType, File.ReadAllBytes(Attachments[i].FilePath));
+            {
+                created = result.Data;
+                if (!created.Attachments.Contains(Attachments[i].Name))
+                    result = await DataAccessService.AddTicketFile(created.TicketId, Attachments[i].Name, Attachments[i].FileType, File.ReadAllBytes(Attachments[i].FilePath));
+            }
             if (result.Success)
                 await CoreMethods.PopPageModel();
             else

@@ -40,7 +40,7 @@ namespace PriviNix
         public ICommand OnEnableBioAuthTapped => new Command(() => BioAuthEnabled = !BioAuthEnabled);
 
         public ICommand OnBioLoginButtonTapped => new Command(() => DependencyService.Get<ILocalAuthHelper>().Authenticate(Settings.BioEmail,
-            async () => await Login(Settings.BioEmail, Settings.BioPassword),
+            async () => await Login(Settings.BioEmail, await Settings.GetBioPassword()),
             async () => await CoreMethods.DisplayAlert("Log in", AuthName + " failed.", "OK")));
 
         public ICommand OnContactUsButtonTapped => new Command(async () => await Launcher.OpenAsync("mailto:" + SupportEmail));
@@ -79,7 +79,7 @@ namespace PriviNix
             Settings.PMCName = result.Data.PMCName;
             Settings.BioAuthEnabled = BioAuthEnabled;
             Settings.BioEmail = BioAuthEnabled ? email : "";
-            Settings.BioPassword = BioAuthEnabled ? password : "";
+            await Settings.SetBioPassword(BioAuthEnabled ? password : "");
             App.ShowMainPage();
         }
     }

@@ -10,7 +10,7 @@ namespace PriviNix
     {
         public MyHttpContent() : base("")
         {
-            Headers.ContentType = new MediaTypeHeaderValue("");
+            Headers.ContentType = new MediaTypeHeaderValue(Application.Json);
         }
     }
 

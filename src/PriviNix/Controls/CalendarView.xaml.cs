@@ -66,13 +66,13 @@ namespace PriviNix.Controls
             CalendarGrid.Children.Clear();
             month = new DateTime(dateTime.Year, dateTime.Month, 1);
 
-            int Start = (int)new DateTime(dateTime.Year, dateTime.Month, 1).DayOfWeek;
-            int Number = DateTime.DaysInMonth(dateTime.Year, dateTime.Month);
-            int Row = 0;
+            int column = (int)new DateTime(dateTime.Year, dateTime.Month, 1).DayOfWeek;
+            int daysInMonth = DateTime.DaysInMonth(dateTime.Year, dateTime.Month);
+            int row = 0;
 
-            for (int i = 1; i <= Number; i++)
+            for (int i = 1; i <= daysInMonth; i++)
             {
-                Label Lbl = new Label
+                Label dayLabel = new Label
                 {
                     FontSize = 15,
                     TextColor = (i > 31) ? Color.FromHex("#868DA0") : Color.FromHex("#868DA0"),
@@ -88,14 +88,14 @@ namespace PriviNix.Controls
                 var day = month.AddDays(i - 1);
                 var tap = new TapGestureRecognizer();
                 tap.Tapped += (sender, e) => OnDayTapped(day);
-                Lbl.GestureRecognizers.Add(tap);
-                CalendarGrid.Children.Add(Lbl, Start, Row);
+                dayLabel.GestureRecognizers.Add(tap);
+                CalendarGrid.Children.Add(dayLabel, column, row);
 
-                Start++;
-                if (Start > 6)
+                column++;
+                if (column > 6)
                 {
-                    Start = 0;
-                    Row++;
+                    column = 0;
+                    row++;
                 }
             }
         }

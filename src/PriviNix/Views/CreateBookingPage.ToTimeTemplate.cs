@@ -5,7 +5,7 @@ namespace PriviNix
 {
 	public partial class CreateBookingPage : ContentPage
 	{
-		object LoadDataTemplate ()
+		object CreateToTimeCell ()
 		{
 			StackLayout stackLayout = new StackLayout ();
 			Label label = new Label {

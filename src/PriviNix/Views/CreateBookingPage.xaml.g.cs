@@ -41,7 +41,7 @@ namespace PriviNix
             var toCaption = new Label { FontSize = small, TextColor = grey, GestureRecognizers = { toTap } };
             toCaption.SetBinding(Label.TextProperty, "ToTimeString");
             stack.Children.Add(toCaption);
-            PlainListPage.AddList(stack, null, "ToTimes", new DataTemplate(LoadDataTemplate)).SetBinding(IsVisibleProperty, "ToTimesVisible");
+            PlainListPage.AddList(stack, null, "ToTimes", new DataTemplate(CreateToTimeCell)).SetBinding(IsVisibleProperty, "ToTimesVisible");
             var message = new Label { FontSize = small, TextColor = ResourceColor.Get("Red") };
             message.SetBinding(Label.TextProperty, "Message");
             message.SetBinding(IsVisibleProperty, "MessageVisible");

@@ -20,29 +20,29 @@ namespace PriviNix
             {
 
                 var folderName = Settings.GetDataFolder();
-                var AppDataPath = DependencyService.Get<IFileAccesHelper>();
-                var photosource = AppDataPath.GetLocalFolderFilePath(folderName, Settings.GetCapturedFile());
+                var fileAccessHelper = DependencyService.Get<IFileAccesHelper>();
+                var photosource = fileAccessHelper.GetLocalFolderFilePath(folderName, Settings.GetCapturedFile());
 
                 if (CheckIfValidFile(photosource))
                 {
                     (BindingContext as CreateTicketPageModel).AddImageAttachment(ModeTypeEnum.Photo, photosource);
                 }
-                var codesource = AppDataPath.GetLocalFolderFilePath(folderName, Settings.GetCapturedMapCode());
+                var codesource = fileAccessHelper.GetLocalFolderFilePath(folderName, Settings.GetCapturedMapCode());
                 if (CheckIfValidFile(codesource))
                 {
                     (BindingContext as CreateTicketPageModel).AddImageAttachment(ModeTypeEnum.Map, codesource);
                 }
-                var signsource = AppDataPath.GetLocalFolderFilePath(folderName, Settings.GetCapturedSignature());
+                var signsource = fileAccessHelper.GetLocalFolderFilePath(folderName, Settings.GetCapturedSignature());
                 if (CheckIfValidFile(signsource))
                 {
                     (BindingContext as CreateTicketPageModel).AddSignature(ModeTypeEnum.Signature, signsource);
                 }
-                var soundsource = AppDataPath.GetLocalFolderFilePath(folderName, Settings.GetCapturedAudio());
+                var soundsource = fileAccessHelper.GetLocalFolderFilePath(folderName, Settings.GetCapturedAudio());
                 if (CheckIfValidFile(soundsource))
                 {
                     (BindingContext as CreateTicketPageModel).AddSoundAttachment(ModeTypeEnum.Audio, soundsource);
                 }
-                var pdfsource = AppDataPath.GetLocalFolderFilePath(folderName, Settings.GetCapturedPdf());
+                var pdfsource = fileAccessHelper.GetLocalFolderFilePath(folderName, Settings.GetCapturedPdf());
                 if (CheckIfValidFile(pdfsource))
                 {
                     (BindingContext as CreateTicketPageModel).AddPdfAttachment(ModeTypeEnum.Pdf, pdfsource);

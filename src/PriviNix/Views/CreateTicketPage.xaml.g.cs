@@ -5,7 +5,7 @@ namespace PriviNix {
 
     public partial class CreateTicketPage : ContentPage {
 
-        private object LoadDataTemplate() {
+        private object CreateUserCell() {
             var cell = new ViewCell();
 
             var layout = new StackLayout {
@@ -57,7 +57,7 @@ namespace PriviNix {
             PlainListPage.AddList(stack, "Tenant", "Tenants", CreateTenantTemplate());
             PlainListPage.AddList(stack, "Category", "Categories", CreateCategoryItemTemplate());
             PlainListPage.AddList(stack, "Tags", "Tags", CreateTagItemTemplate());
-            PlainListPage.AddList(stack, "Assigned", "Users", new DataTemplate(LoadDataTemplate));
+            PlainListPage.AddList(stack, "Assigned", "Users", new DataTemplate(CreateUserCell));
 
             var description = new Editor { Placeholder = "Description", AutomationId = "Description", AutoSize = EditorAutoSizeOption.TextChanges, FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Editor)) };
             description.SetBinding(Editor.TextProperty, "Description", BindingMode.TwoWay);

@@ -21,7 +21,7 @@ namespace PriviNix.Views
                 BindingContext = bindingContext;
             }
 
-            ((MasterDetailPage)App.MasterDetailNav).IsGestureEnabled = false;
+            App.MasterDetailNav.IsGestureEnabled = false;
         }
 
 		private void InitializeComponent()
@@ -103,7 +103,7 @@ namespace PriviNix.Views
 			categorySection.Children.Add(CreateOptionsHeader("OnShowCategoryOptionsTapped", "CategoryLabelText", "CategoryLabelColor", "CategoryOptionsVisible", rowIcon));
 			var categoryPanel = CreateOptionsPanel("CategoryOptionsVisible", "Categories", out NestedListView categoryList);
 			var categoryTemplate = new DataTemplate();
-			var categoryLoader = new CategoryItemTemplate { root = this };
+			var categoryLoader = new CategoryItemLoader { root = this };
 			categoryLoader.parentValues = new object[] { categoryTemplate, categoryList, categoryPanel, categorySection, grid, stack, scrollView, this };
 			((Xamarin.Forms.Internals.IDataTemplate)categoryTemplate).LoadTemplate = categoryLoader.LoadDataTemplate;
 			categoryList.ItemTemplate = categoryTemplate;
@@ -117,7 +117,7 @@ namespace PriviNix.Views
 			tagSection.Children.Add(CreateOptionsHeader("OnShowTagOptionsTapped", "TagLabelText", "TagLabelColor", "TagOptionsVisible", rowIcon));
 			var tagPanel = CreateOptionsPanel("TagOptionsVisible", "Tags", out NestedListView tagList);
 			var tagTemplate = new DataTemplate();
-			var tagLoader = new TagItemTemplate { root = this };
+			var tagLoader = new TagItemLoader { root = this };
 			tagLoader.parentValues = new object[] { tagTemplate, tagList, tagPanel, tagSection, grid, stack, scrollView, this };
 			((Xamarin.Forms.Internals.IDataTemplate)tagTemplate).LoadTemplate = tagLoader.LoadDataTemplate;
 			tagList.ItemTemplate = tagTemplate;
@@ -131,7 +131,7 @@ namespace PriviNix.Views
 			assignedSection.Children.Add(CreateOptionsHeader("OnShowAssignedOptionsTapped", "AssignedLabelText", null, "AssignedOptionsVisible", rowIcon));
 			var userPanel = CreateOptionsPanel("AssignedOptionsVisible", "Users", out NestedListView userList);
 			var userTemplate = new DataTemplate();
-			var userLoader = new UserItemTemplate { root = this };
+			var userLoader = new UserItemLoader { root = this };
 			userLoader.parentValues = new object[] { userTemplate, userList, userPanel, assignedSection, grid, stack, scrollView, this };
 			((Xamarin.Forms.Internals.IDataTemplate)userTemplate).LoadTemplate = userLoader.LoadDataTemplate;
 			userList.ItemTemplate = userTemplate;

@@ -7,7 +7,7 @@ namespace PriviNix.Views
         private EditTicketDetailsView ThisView;
     }
 
-    class CategoryItemTemplate
+    class CategoryItemLoader
     {
         public EditTicketDetailsView root;
         public object[] parentValues;
@@ -15,7 +15,7 @@ namespace PriviNix.Views
         public object LoadDataTemplate() => root.CategoryItemTemplate.CreateContent();
     }
 
-    class TagItemTemplate
+    class TagItemLoader
     {
         public EditTicketDetailsView root;
         public object[] parentValues;
@@ -23,7 +23,7 @@ namespace PriviNix.Views
         public object LoadDataTemplate() => root.TagItemTemplate.CreateContent();
     }
 
-    class UserItemTemplate
+    class UserItemLoader
     {
         public EditTicketDetailsView root;
         public object[] parentValues;

@@ -135,17 +135,17 @@ namespace PriviNix.Views
             rootStack.Children.Add(filterStack);
             var scrollView = new ScrollView { Content = rootStack };
 
-            var buildingsLoader = new lt { root = this };
+            var buildingsLoader = new BuildingItemLoader { root = this };
             var buildingsTemplate = new DataTemplate(buildingsLoader.LoadDataTemplate);
             buildingsLoader.parentValues = new object[] { buildingsTemplate, buildingsList, buildingsStack, buildingsGrid, filterStack, rootStack, scrollView, this };
             buildingsList.ItemTemplate = buildingsTemplate;
 
-            var unitsLoader = new lu { root = this };
+            var unitsLoader = new UnitItemLoader { root = this };
             var unitsTemplate = new DataTemplate(unitsLoader.LoadDataTemplate);
             unitsLoader.parentValues = new object[] { unitsTemplate, unitsList, unitsStack, unitsGrid, filterStack, rootStack, scrollView, this };
             unitsList.ItemTemplate = unitsTemplate;
 
-            var tenantsLoader = new lv { root = this };
+            var tenantsLoader = new TenantItemLoader { root = this };
             var tenantsTemplate = new DataTemplate(tenantsLoader.LoadDataTemplate);
             tenantsLoader.parentValues = new object[] { tenantsTemplate, tenantsList, tenantsStack, tenantsGrid, filterStack, rootStack, scrollView, this };
             tenantsList.ItemTemplate = tenantsTemplate;

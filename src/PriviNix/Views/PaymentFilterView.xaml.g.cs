@@ -6,7 +6,7 @@ namespace PriviNix.Views
     {
         private PaymentFilterView ThisPage;
 
-        private class lt
+        private class BuildingItemLoader
         {
             public PaymentFilterView root;
             public object[] parentValues;
@@ -14,7 +14,7 @@ namespace PriviNix.Views
             public object LoadDataTemplate() => root.CreateBuildingItemTemplate().CreateContent();
         }
 
-        private class lu
+        private class UnitItemLoader
         {
             public PaymentFilterView root;
             public object[] parentValues;
@@ -22,7 +22,7 @@ namespace PriviNix.Views
             public object LoadDataTemplate() => root.CreateUnitItemTemplate().CreateContent();
         }
 
-        private class lv
+        private class TenantItemLoader
         {
             public PaymentFilterView root;
             public object[] parentValues;

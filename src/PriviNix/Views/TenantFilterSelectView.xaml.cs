@@ -12,7 +12,7 @@ namespace PriviNix
 		internal TenantFilterSelectView(BaseDetailPage bindingContext)
 		: this()
 		{
-			this.BindingContext = (object)bindingContext;
+			this.BindingContext = bindingContext;
 		}
 	}
 }

@@ -350,7 +350,7 @@ window.__MG_Native_setState = function(nextState) {
 
             wv.Navigated += Wv_Navigated;
             wv.Navigating += Wv_Navigating;
-            wv.Uri = @"http://127.0.0.1:9696/Concierge/index.html?isNative=true" + "&" + "rnd=" + new Random().Next().ToString(); ;            
+            wv.Uri = @"http://127.0.0.1:9696/Concierge/index.html?isNative=true" + "&" + "rnd=" + new Random().Next().ToString();            
             this.Content = wv;
             RunTimePermission();
         }
@@ -397,13 +397,6 @@ window.__MG_Native_setState = function(nextState) {
                 }
                 else
                 {
-                    string m;
-
-                    if (!string.IsNullOrEmpty(p.Args.Options.Method))
-                    {
-                        m = p.Args.Options.Method.ToUpper();
-                    }
-
                     string contentType = "";
                     if ((p.Args.Options.Headers != null) && p.Args.Options.Headers.ContainsKey("Content-Type"))
                     {

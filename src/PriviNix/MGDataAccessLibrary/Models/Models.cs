@@ -135,23 +135,23 @@ namespace MGDataAccessLibrary.Models
 
     public class LoginResponse
     {
-        public string AccessToken ;
-        public UserModel User ;
-        public string PMCName ;
+        public string AccessToken;
+        public UserModel User;
+        public string PMCName;
     }
 
     public class MessageResponse
     {
-        public string Message ;
-        public string Version ;
+        public string Message;
+        public string Version;
     }
 
     public class DashboardModel
     {
-        public double TotalPaymentsThisWeek ;
-        public double TotalPaymentsThisMonth ;
-        public int NumberOfOpenTickets ;
-        public int NumberOfTicketsWithNoReplay ;
+        public double TotalPaymentsThisWeek;
+        public double TotalPaymentsThisMonth;
+        public int NumberOfOpenTickets;
+        public int NumberOfTicketsWithNoReplay;
     }
 
     public class TenantModel : Selectable

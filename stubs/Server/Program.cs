@@ -7,8 +7,8 @@ namespace PriviNix.Server;
 public static class ServerHost
 {
     public static List<string> Requests = new();
-    static readonly JsonSerializerOptions Json = Cfg(new JsonSerializerOptions(JsonSerializerDefaults.Web));
-    static JsonSerializerOptions Cfg(JsonSerializerOptions o) { o.PropertyNamingPolicy = null; o.IncludeFields = true; return o; }
+    static readonly JsonSerializerOptions Json = Configure(new JsonSerializerOptions(JsonSerializerDefaults.Web));
+    static JsonSerializerOptions Configure(JsonSerializerOptions o) { o.PropertyNamingPolicy = null; o.IncludeFields = true; return o; }
 
     public static void Main(string[] args)
     {
@@ -27,7 +27,7 @@ public static class ServerHost
         var tokens = new ConcurrentDictionary<string, (Company C, User U)>();
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ApplicationName = typeof(ServerHost).Assembly.GetName().Name, ContentRootPath = AppContext.BaseDirectory });
         builder.Logging.ClearProviders();
-        builder.Services.ConfigureHttpJsonOptions(o => Cfg(o.SerializerOptions));
+        builder.Services.ConfigureHttpJsonOptions(o => Configure(o.SerializerOptions));
         var app = builder.Build();
         app.Urls.Add(url);
         app.Use(async (x, next) =>
@@ -40,10 +40,10 @@ public static class ServerHost
             }
             await next();
         });
-        static (Company C, User U) S(HttpContext x) => ((Company, User))x.Items["s"];
-        static Company C(HttpContext x) => S(x).C;
+        static (Company C, User U) Session(HttpContext x) => ((Company, User))x.Items["s"];
+        static Company CompanyOf(HttpContext x) => Session(x).C;
 
-        app.MapGet("/api/version", () => J(new { Version = db.LatestVersion }));
+        app.MapGet("/api/version", () => JsonAnswer(new { Version = db.LatestVersion }));
         app.MapPost("/api/login", async (HttpContext x) =>
         {
             var r = await Read<User>(x);
@@ -52,7 +52,7 @@ public static class ServerHost
                 {
                     var token = Guid.NewGuid().ToString("N");
                     tokens[token] = (c, u);
-                    return J(new { AccessToken = token, User = UserOut(u), PMCName = c.Name });
+                    return JsonAnswer(new { AccessToken = token, User = UserOut(u), PMCName = c.Name });
                 }
             return Msg(401, "Invalid email or password.");
         });
@@ -64,10 +64,10 @@ public static class ServerHost
         });
         app.MapGet("/api/dashboard", (HttpContext x) =>
         {
-            var c = C(x); var today = DateTime.Today; var monday = today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
+            var c = CompanyOf(x); var today = DateTime.Today; var monday = today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
             var received = c.Payments.Where(p => p.Status == "Received").ToList();
             var open = c.Tickets.Where(t => t.Status == "Open").ToList();
-            return J(new
+            return JsonAnswer(new
             {
                 TotalPaymentsThisWeek = received.Where(p => p.Date >= monday && p.Date < monday.AddDays(7)).Sum(p => p.Amount),
                 TotalPaymentsThisMonth = received.Where(p => p.Date.Year == today.Year && p.Date.Month == today.Month).Sum(p => p.Amount),
@@ -79,18 +79,18 @@ public static class ServerHost
             ("payments", c => c.Payments.OrderByDescending(p => p.Date)), ("transactions", c => c.Transactions.OrderByDescending(t => t.TransactionDate)),
             ("categories", c => c.Categories), ("tags", c => c.Tags), ("users", c => c.Users.Select(UserOut)), ("amenities", c => c.Amenities),
             ("tickets", c => c.Tickets.Select(c.Out)), ("bookings", c => c.Bookings.OrderBy(b => b.Date).ThenBy(b => b.TimeFrom).Select(c.Out)) })
-            app.MapGet("/api/" + path, (HttpContext x) => J(list(C(x))));
-        app.MapGet("/api/notifications", (HttpContext x) => J(S(x).C.Notifications.Where(n => n.UserID == S(x).U.UserID).OrderByDescending(n => n.Date)));
+            app.MapGet("/api/" + path, (HttpContext x) => JsonAnswer(list(CompanyOf(x))));
+        app.MapGet("/api/notifications", (HttpContext x) => JsonAnswer(Session(x).C.Notifications.Where(n => n.UserID == Session(x).U.UserID).OrderByDescending(n => n.Date)));
 
         app.MapPut("/api/tickets/{id:int}", async (int id, HttpContext x) =>
         {
-            var c = C(x); var t = await Read<Ticket>(x); t.TicketId = id;
+            var c = CompanyOf(x); var t = await Read<Ticket>(x); t.TicketId = id;
             lock (c) c.Tickets[c.Tickets.FindIndex(o => o.TicketId == id)] = t;
-            return J(c.Out(t));
+            return JsonAnswer(c.Out(t));
         });
         app.MapPost("/api/tickets", async (HttpContext x) =>
         {
-            var c = C(x); var t = await Read<Ticket>(x);
+            var c = CompanyOf(x); var t = await Read<Ticket>(x);
             if (t.BuildingId is null or 0 || string.IsNullOrWhiteSpace(t.Description)) return Msg(400, "Choose a building and describe the problem.");
             lock (c)
             {
@@ -101,19 +101,19 @@ public static class ServerHost
                 if (string.IsNullOrWhiteSpace(t.TicketSubject)) t.TicketSubject = d.Length > 40 ? d[..40] : d;
                 c.Tickets.Add(t);
             }
-            return J(c.Out(t));
+            return JsonAnswer(c.Out(t));
         });
         app.MapPost("/api/tickets/{id:int}/files", async (int id, HttpContext x) =>
         {
-            var c = C(x); var t = c.Tickets.First(t => t.TicketId == id); var f = await Read<TicketFile>(x);
+            var c = CompanyOf(x); var t = c.Tickets.First(t => t.TicketId == id); var f = await Read<TicketFile>(x);
             Directory.CreateDirectory(Path.Combine(files, $"{id}"));
             await File.WriteAllBytesAsync(Path.Combine(files, $"{id}", Path.GetFileName(f.FileName)), f.Content);
             lock (c) t.Attachments.Add(Path.GetFileName(f.FileName));
-            return J(c.Out(t));
+            return JsonAnswer(c.Out(t));
         });
         app.MapPost("/api/bookings", async (HttpContext x) =>
         {
-            var c = C(x); var b = await Read<Booking>(x);
+            var c = CompanyOf(x); var b = await Read<Booking>(x);
             var a = c.Amenities.First(a => a.Id == b.AmenityId);
             var (from, to) = (TimeSpan.Parse(b.TimeFrom), TimeSpan.Parse(b.TimeTo));
             lock (c)
@@ -125,22 +125,22 @@ public static class ServerHost
                 b.Status = "Pending"; b.BookingFee = a.BookingFee; b.SecurityDepositFee = a.SecurityDepositFee; b.IsPaid = false; b.Note = null; b.Comments ??= new();
                 c.Bookings.Add(b);
             }
-            return J(c.Out(b));
+            return JsonAnswer(c.Out(b));
         });
         foreach (var (action, status) in new[] { ("approve", "Approved"), ("decline", "Declined") })
             app.MapPost($"/api/bookings/{{id:int}}/{action}", async (int id, HttpContext x) =>
             {
-                var c = C(x); var b = c.Bookings.First(b => b.Id == id);
+                var c = CompanyOf(x); var b = c.Bookings.First(b => b.Id == id);
                 b.Note = (await Read<Booking>(x)).Note; b.Status = status;
-                return J(c.Out(b));
+                return JsonAnswer(c.Out(b));
             });
         app.StartAsync().GetAwaiter().GetResult();
         return app;
     }
 
     static bool Same(string a, string b) => string.Equals(a, b?.Trim(), StringComparison.OrdinalIgnoreCase);
-    static IResult J(object o, int status = 200) => Results.Json(o, Json, statusCode: status);
-    static IResult Msg(int status, string message) => J(new { Message = message }, status);
+    static IResult JsonAnswer(object o, int status = 200) => Results.Json(o, Json, statusCode: status);
+    static IResult Msg(int status, string message) => JsonAnswer(new { Message = message }, status);
     static ValueTask<T> Read<T>(HttpContext x) => x.Request.ReadFromJsonAsync<T>(Json);
     static object UserOut(User u) => new { u.UserID, UserFirstName = u.FirstName, UserLastName = u.LastName, UserEmailAddress = u.Email, u.Permissions };
 

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms: pages, navigation stacks, master-detail, application and modal stack.
+// Stand-in for Xamarin.Forms: pages, navigation stacks, master-detail and application.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -12,10 +12,10 @@ namespace PriviNix.Controls
         BindableProperty.Create("LabelText", typeof(string), typeof(ListCheckbox), default(string), BindingMode.TwoWay);
 
         public static BindableProperty VariantProperty =
-        BindableProperty.Create("Variant", typeof(string), typeof(ListCheckbox), default(string), BindingMode.TwoWay);
+        BindableProperty.Create("Variant", typeof(string), typeof(ListCheckbox), default(string), BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) => (bindable as ListCheckbox).changeVisualState());
 
         public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(
-            "IsChecked", typeof(bool), typeof(CheckBox), default(bool), propertyChanged: (bindable, oldValue, newValue) =>
+            "IsChecked", typeof(bool), typeof(ListCheckbox), default(bool), propertyChanged: (bindable, oldValue, newValue) =>
             {
                 (bindable as ListCheckbox)?.CheckedChanged?.Invoke(bindable, new CheckedChangedEventArgs((bool)newValue));
                 (bindable as ListCheckbox).changeVisualState();

@@ -114,7 +114,7 @@ function readFileAsync(file) {
       var index = callbacks.push(cb);
 
       function unlisten() {
-        callbacks.splice(index - 1, 1);
+        callbacks = callbacks.filter(function (callback) { return callback !== cb; });
       };
 
       return unlisten;
@@ -366,7 +366,7 @@ window.__MG_Native_setState = function(nextState) {
 
             try
             {
-                HttpClient httpClient = new HttpClient()
+                using HttpClient httpClient = new HttpClient()
                 {
                     BaseAddress = new Uri(App.CompanyURL)
                 };
@@ -397,6 +397,13 @@ window.__MG_Native_setState = function(nextState) {
                 }
                 else
                 {
+                    string m = null;
+
+                    if (!string.IsNullOrEmpty(p.Args.Options.Method))
+                    {
+                        m = p.Args.Options.Method.ToUpper();
+                    }
+
                     string contentType = "";
                     if ((p.Args.Options.Headers != null) && p.Args.Options.Headers.ContainsKey("Content-Type"))
                     {
@@ -406,7 +413,7 @@ window.__MG_Native_setState = function(nextState) {
                             contentType = contentType.Split(';')[0];
                         }
                     }
-                    switch (p.Args.Options.Method)
+                    switch (m)
                     {
                         case "POST":
                             if (p.Args.Options.Body != null)
@@ -534,9 +541,10 @@ window.__MG_Native_setState = function(nextState) {
                     }
                 }                                            
             }            
-            catch (FlurlHttpException e)
+            catch (FlurlHttpException e) when (e.Call.Response != null)
             {
                 fRes.resolve = true;
+                fRes.status = e.Call.Response.StatusCode;
                 fRes.headers = new Dictionary<string, IEnumerable<string>>();
                 if (e.Call.Response.Headers != null)
                 {

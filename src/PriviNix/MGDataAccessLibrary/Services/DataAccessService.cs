@@ -58,7 +58,7 @@ namespace MGDataAccessLibrary.Services
                 using var response = await Http.SendAsync(request);
                 var text = await response.Content.ReadAsStringAsync();
                 return response.IsSuccessStatusCode ? new ServiceResult<T> { Success = true, Data = JsonConvert.DeserializeObject<T>(text) }
-                    : new ServiceResult<T> { Message = JsonConvert.DeserializeObject<MessageResponse>(text)?.Message ?? $"The server answered {(int)response.StatusCode}." };
+                    : new ServiceResult<T> { Message = JsonConvert.DeserializeObject<MessageResponse>(text, new JsonSerializerSettings { Error = (sender, e) => e.ErrorContext.Handled = true })?.Message ?? $"The server answered {(int)response.StatusCode}." };
             }
             catch (Exception e)
             {

@@ -111,7 +111,7 @@ function readFileAsync(file) {
     var callbacks = [];
 
     function registerCallback(cb) {
-      var index = callbacks.push(cb);
+      callbacks.push(cb);
 
       function unlisten() {
         callbacks = callbacks.filter(function (callback) { return callback !== cb; });
